@@ -1,0 +1,12 @@
+namespace DynamicTemplateMaker.Logic
+{
+    /// <summary>
+    /// Which step of the proposal wizard is being shown.
+    /// </summary>
+    public enum WizardMode
+    {
+        Sections,
+        Categories,
+        Template
+    }
+}

@@ -1,0 +1,26 @@
+using Plugin.InAppBilling;
+using DynamicTemplateMaker.Interfaces;
+using Android.Gms.Common;
+
+namespace DynamicTemplateMaker.Droid
+{
+    public class InAppBilling_Droid: IInAppBilling
+    {
+        public InAppBilling_Droid()
+        {
+          
+        }
+
+        public void Init()
+        {
+           
+            
+
+        }
+
+        public void Purchase(string email)
+        {
+            MainActivitySingleton.AppActivity.PurchaseAdFreeSubscription(email);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms.Platform.Android;
+using AView = Android.Views.View;
+using Xamarin.Forms;
+
+namespace DynamicTemplateMaker.Droid
+{
+    class LongLabelRenderer: LabelRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            base.OnElementChanged(e);
+            this.Control.SetMaxLines(1000);
+        }
+    }
+}

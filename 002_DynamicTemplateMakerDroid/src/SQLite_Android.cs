@@ -1,0 +1,64 @@
+using Android.App;
+using Android.Content.Res;
+using Android.Support.V7.App;
+using Android.Widget;
+using DynamicTemplateMaker.Interfaces;
+using SQLite;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using DynamicTemplateMaker.UserInterface;
+using DynamicTemplateMaker.Logic.Database.Entities;
+using DynamicTemplateMaker.Logic.Database.Functions;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms;
+using static Android.Resource;
+
+namespace DynamicTemplateMaker.Droid
+{
+    /// <summary>
+    /// Assets are read-only, so the bundled DTMSQLite.db3 is copied into the Personal folder before
+    /// SQLite opens it for writing.
+    /// </summary>
+    public class SQLite_Android : ISQLite
+    {
+        public SQLite_Android() { }
+        public SQLiteConnection GetConnection()
+        {
+            var sqliteFilename = "DTMSQLite.db3";
+            var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
+            // Copies only when no copy exists, so user changes survive later connections.
+            if (!System.IO.File.Exists(path))
+            {
+                var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
+                // writes the asset stream out to the private directory
+                using (System.IO.FileStream dest = System.IO.File.Create(path))
+                    s.CopyTo(dest);
+            }
+            // opens connection
+            var conn = new SQLiteConnection(path, storeDateTimeAsTicks: false);
+            
+            return conn;
+        }
+        /// <summary>
+        /// Deletes the user's database and copies the bundled one again, which discards all saved
+        /// changes.
+        /// </summary>
+        public void RestoreDefaults()
+        {
+            var sqliteFilename = "DTMSQLite.db3";
+            var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
+            var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
+            using (System.IO.FileStream dest = System.IO.File.Create(path))
+                s.CopyTo(dest);
+
+        }
+    }
+}
