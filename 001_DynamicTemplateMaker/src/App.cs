@@ -3,7 +3,6 @@ using DynamicTemplateMaker.Views;
 using Xamarin.Forms;
 using DynamicTemplateMaker.Logic.Database.Repositories;
 using DynamicTemplateMaker.Logic;
-using DynamicTemplateMaker.Logic.API;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;

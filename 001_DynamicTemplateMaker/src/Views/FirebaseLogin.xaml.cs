@@ -1,9 +1,7 @@
 using DynamicTemplateMaker.Interfaces;
 using DynamicTemplateMaker.Logic;
-using DynamicTemplateMaker.Logic.Database.DataAccess;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Logic.Database.Repositories;
-using DynamicTemplateMaker.Logic.MetaData;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;

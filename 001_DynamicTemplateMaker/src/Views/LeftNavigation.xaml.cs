@@ -183,7 +183,7 @@ namespace DynamicTemplateMaker.Views
                 await App.Home.HomeNavigation.Navigation.PushModalAsync(new LoginPage());
             }
             else
-                await Content.Backup();
+                await Logic.Content.Backup();
         }
 
         async void RestoreFromServer()
@@ -197,7 +197,7 @@ namespace DynamicTemplateMaker.Views
                 await App.Home.HomeNavigation.Navigation.PushModalAsync(new LoginPage());
             }
             else
-                await Content.RestoreFromServer();
+                await Logic.Content.RestoreFromServer();
         }
 
         async void Purchase()

@@ -3,8 +3,6 @@ using DynamicTemplateMaker.Interfaces;
 using DynamicTemplateMaker.Logic;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Logic.Database.Repositories;
-using DynamicTemplateMaker.Resx;
-using DynamicTemplateMaker.Views.ManageContents;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

@@ -138,6 +138,9 @@ namespace DynamicTemplateMaker.Views
 
         private void CreatePages()
         {
+            CreatePage(UserProfileManager.Fields, "User Profile");
+            foreach (var page in contentPages)
+                Children.Add(page);
         }
 
         private void CreatePage(IEnumerable<UserProfileSection> sections, string title)
@@ -167,10 +170,16 @@ namespace DynamicTemplateMaker.Views
 
         private void CreateControls(IEnumerable<UserProfileSection> sections, Xamarin.Forms.StackLayout stackLayout)
         {
+            foreach (var section in sections)
+                CreateInputControl(section, stackLayout);
         }
 
         private void CreateInputControl(UserProfileSection section, StackLayout stackLayout)
         {
+            CreateHeading(section.FieldName, stackLayout);
+            var entry = new Entry { Text = section.Value };
+            fieldEntries.Add(section.FieldName, entry);
+            stackLayout.Children.Add(entry);
       }
 
         private void CreateHeading(string fieldName, StackLayout stackLayout)

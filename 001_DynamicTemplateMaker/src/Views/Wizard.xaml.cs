@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DynamicTemplateMaker.Models;
 using DynamicTemplateMaker.Logic;
 using System.Windows.Input;
 using DynamicTemplateMaker.Logic.Database.Repositories;
@@ -12,9 +11,7 @@ using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Interfaces;
 using System.IO;
 using DynamicTemplateMaker.Common;
-using DynamicTemplateMaker.Logic.Database.Models;
 using DynamicTemplateMaker.Controls;
-using DynamicTemplateMaker.Themes;
 using Microsoft.AppCenter.Analytics;
 using System.Text.RegularExpressions;
 

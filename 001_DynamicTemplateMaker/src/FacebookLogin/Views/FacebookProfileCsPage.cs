@@ -4,6 +4,7 @@ using FacebookLogin.ViewModels;
 using Xamarin.Forms;
 using DynamicTemplateMaker.Interfaces;
 using DynamicTemplateMaker.Views;
+using DynamicTemplateMaker;
 
 namespace FacebookLogin.Views
 {
