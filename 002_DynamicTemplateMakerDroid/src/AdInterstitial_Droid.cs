@@ -1,29 +1,21 @@
 using Android.Gms.Ads;
 using Android.App;
 using Plugin.InAppBilling;
-using Android.Gms.Ads.Identifier;
 using System.Security.Cryptography;
-using DynamicTemplateMaker.Models;
-using Android.Gms.Ads.Purchase;
 using DynamicTemplateMaker.Controls;
 using Android.Runtime;
 
 using Android.OS;
-using Android.Support.V7.App;
-using Com.Android.Vending.Billing;
-using Org.Json;
 using Android.Content;
 using Xamarin.Forms;
 using Android.Content.PM;
-using Android.Service.Wallpaper;
 using Android.Gms.Common.Apis;
 using Android.Gms.Common;
 using Android.Gms.Auth.Api.SignIn;
-using Android.Gms.Auth.Api.Signin;
-using Java.Util;
 using AndroidHUD;
 using System.Net.Http;
 
+[assembly: Dependency(typeof(DynamicTemplateMaker.Droid.AdInterstitial_Droid))]
 namespace DynamicTemplateMaker.Droid
 {
     public class AdInterstitial_Droid : Interfaces.IAdInterstitial

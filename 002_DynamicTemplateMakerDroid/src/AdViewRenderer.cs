@@ -4,16 +4,13 @@ using Xamarin.Forms.Platform.Android;
 using Android.Runtime;
 using Android.Webkit;
 using Android.Content;
-using Android.Support.V4.Widget;
-using Android.Util;
-using Android.Gms.Ads.Purchase;
 using Android.OS;
 using Android.App;
 using Android.Widget;
 using Android.Views;
-using Android.Gms.Ads.Identifier;
 using System.Security.Cryptography;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(DynamicTemplateMaker.Controls.AdView), typeof(DynamicTemplateMaker.Droid.AdViewRenderer))]
 namespace DynamicTemplateMaker.Droid
 {
     public class AdViewRenderer : ViewRenderer<Controls.AdView, global::Android.Gms.Ads.AdView>

@@ -9,6 +9,7 @@ using Android.Widget;
 using Android.OS;
 using AndroidHUD;
 
+[assembly: Dependency(typeof(DynamicTemplateMaker.Droid.ClipboardService))]
 namespace DynamicTemplateMaker.Droid
 {
     class ClipboardService : IClipboardService

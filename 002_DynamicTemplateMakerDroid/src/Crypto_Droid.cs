@@ -2,6 +2,7 @@ using System.Text;
 using DynamicTemplateMaker.Interfaces;
 using System.Security.Cryptography;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.Crypto_Droid))]
 namespace DynamicTemplateMaker.Droid
 {
     public class Crypto_Droid: ICrypto

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DynamicTemplateMaker.Logic;
 using Newtonsoft.Json;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.DataSyncService))]
 namespace DynamicTemplateMaker.Droid
 {
     public class DataSyncService : IDataSyncService

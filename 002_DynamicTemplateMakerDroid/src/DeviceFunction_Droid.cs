@@ -17,6 +17,7 @@ using File = Java.IO.File;
 using Xamarin.Forms;
 using Android.Support.V4.Content;
 
+[assembly: Dependency(typeof(DynamicTemplateMaker.Droid.DeviceFunction_Droid))]
 namespace DynamicTemplateMaker.Droid
 {
     class DeviceFunction_Droid : IDeviceFunction

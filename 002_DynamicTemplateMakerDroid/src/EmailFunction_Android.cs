@@ -11,9 +11,9 @@ using Android.OS;
 
 using Xamarin.Forms;
 using Android.Support.V4.App;
-using Android.Support.V7.App;
 using Android.Support.V4.Content;
 
+[assembly: Dependency(typeof(DynamicTemplateMaker.Droid.EmailFunction_Android))]
 namespace DynamicTemplateMaker.Droid
 {
     class EmailFunction_Android : IEmailFunction

@@ -8,11 +8,11 @@ using ElasticEmailClient.ApiTypes;
 using System;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using System.Linq;
-using Android.Support.V4.Util;
 using AndroidHUD;
 using Newtonsoft.Json;
 
 using DynamicTemplateMaker.Logic.Database.Repositories;
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.EmailVerification_Android))]
 namespace DynamicTemplateMaker.Droid
 {
     class EmailVerification_Android : IEmailVerification

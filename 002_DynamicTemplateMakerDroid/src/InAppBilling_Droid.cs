@@ -2,6 +2,7 @@ using Plugin.InAppBilling;
 using DynamicTemplateMaker.Interfaces;
 using Android.Gms.Common;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.InAppBilling_Droid))]
 namespace DynamicTemplateMaker.Droid
 {
     public class InAppBilling_Droid: IInAppBilling

@@ -2,6 +2,7 @@ using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 using Xamarin.Forms;
 
+[assembly: ExportRenderer(typeof(Label), typeof(DynamicTemplateMaker.Droid.LongLabelRenderer))]
 namespace DynamicTemplateMaker.Droid
 {
     class LongLabelRenderer: LabelRenderer

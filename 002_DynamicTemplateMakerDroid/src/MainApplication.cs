@@ -5,7 +5,6 @@ using Plugin.CurrentActivity;
 using Android.Content;
 using AndroidHUD;
 using AuditApp.Android;
-using AuditApp.Common;
 using Android.OS;
 namespace DynamicTemplateMaker.Droid
 {

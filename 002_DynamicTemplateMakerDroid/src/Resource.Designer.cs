@@ -7,6 +7,24 @@ namespace DynamicTemplateMaker.Droid {
 	public partial class Resource {
         public partial class Styleable
         {
+            // The styleable attribute sets that the static constructor fills.
+            public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMenuView, ActionMode, ActivityChooserView,
+                AdsAttrs, AlertDialog, AnimatedStateListDrawableCompat, AnimatedStateListDrawableItem,
+                AnimatedStateListDrawableTransition, AppBarLayout, AppBarLayoutStates, AppBarLayout_Layout,
+                AppCompatImageView, AppCompatSeekBar, AppCompatTextHelper, AppCompatTextView, AppCompatTheme,
+                BottomAppBar, BottomNavigationView, BottomSheetBehavior_Layout, ButtonBarLayout, CardView, Chip,
+                ChipGroup, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout, ColorStateListItem,
+                CompoundButton, CoordinatorLayout, CoordinatorLayout_Layout, DesignTheme, DrawerArrowToggle,
+                FloatingActionButton, FloatingActionButton_Behavior_Layout, FlowLayout, FontFamily, FontFamilyFont,
+                ForegroundLinearLayout, GradientColor, GradientColorItem, LinearLayoutCompat,
+                LinearLayoutCompat_Layout, ListPopupWindow, LoadingImageView, MaterialButton, MaterialCardView,
+                MaterialComponentsTheme, MediaRouteButton, MenuGroup, MenuItem, MenuView, NavigationView,
+                PopupWindow, PopupWindowBackgroundState, ProgressWheel, RecycleListView, RecyclerView,
+                ScrimInsetsFrameLayout, ScrollingViewBehavior_Layout, SearchView, SignInButton, Snackbar,
+                SnackbarLayout, Spinner, StateListDrawable, StateListDrawableItem, SwitchCompat, TabItem, TabLayout,
+                TextAppearance, TextInputLayout, ThemeEnforcement, Toolbar, View, ViewBackgroundHelper,
+                ViewStubCompat;
+
             
             private Styleable()
             {

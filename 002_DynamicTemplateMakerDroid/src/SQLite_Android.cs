@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content.Res;
-using Android.Support.V7.App;
 using Android.Widget;
 using DynamicTemplateMaker.Interfaces;
 using SQLite;
@@ -8,13 +7,11 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using DynamicTemplateMaker.UserInterface;
 using DynamicTemplateMaker.Logic.Database.Entities;
-using DynamicTemplateMaker.Logic.Database.Functions;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms;
-using static Android.Resource;
 
+[assembly: Dependency(typeof(DynamicTemplateMaker.Droid.SQLite_Android))]
 namespace DynamicTemplateMaker.Droid
 {
     /// <summary>

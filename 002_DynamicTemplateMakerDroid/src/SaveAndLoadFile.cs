@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.SaveAndLoadFile))]
 namespace DynamicTemplateMaker.Droid
 {
     /// <summary>

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Newtonsoft.Json;
-using static Android.Resource;
 
 namespace DynamicTemplateMaker.Droid
 {

@@ -4,13 +4,13 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using DynamicTemplateMaker.Controls;
-using DynamicTemplateMaker.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(AdvancedEditor), typeof(DynamicTemplateMaker.Droid.Renderers.AdvancedEditorRenderer))]
 namespace DynamicTemplateMaker.Droid.Renderers
 {
     class AdvancedEditorRenderer : EditorRenderer

@@ -1,9 +1,9 @@
 using DynamicTemplateMaker.Interfaces;
-using DynamicTemplateMaker.UserInterface;
 using Firebase.Auth;
 using System;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DynamicTemplateMaker.Droid.PlatformFunctions.InterfaceClasses.FirebaseAuthenticator))]
 namespace DynamicTemplateMaker.Droid.PlatformFunctions.InterfaceClasses
 {
     public class FirebaseAuthenticator : IFirebaseAuthenticator

@@ -4,6 +4,7 @@ using Android.Content.Res;
 using Android.Graphics;
 using DynamicTemplateMaker.Controls;
 
+[assembly: ExportRenderer(typeof(FontAwesomeLabel), typeof(DynamicTemplateMaker.Droid.PlatformFunctions.Renderers.FontAwesomeLabelRenderer))]
 namespace DynamicTemplateMaker.Droid.PlatformFunctions.Renderers
 {
     /// <summary>
