@@ -735,13 +735,14 @@ namespace DynamicTemplateMaker.Views
                 }
             }
 
-            UpdateOutput(output);
+            UpdateOutput(string.IsNullOrEmpty(output) ? blankOutputMessage : output);
         }
 
         async Task<bool> WordButton_Clicked(object sender, EventArgs e)
         {
-            // The export runs on a worker thread so the UI stays responsive. It uses the output
-            // field as it stands when the task starts.
+            // The export runs on a worker thread so the UI stays responsive. UpdateOutput runs
+            // first so that text typed in the editor is what gets exported.
+            UpdateOutput();
             await Task.Run(() =>
             {
                 ProposalFunctions.ExportAsWord(output);
@@ -751,6 +752,7 @@ namespace DynamicTemplateMaker.Views
 
         async Task<bool> PDFButton_Clicked(object sender, EventArgs e)
         {
+            UpdateOutput();
             await Task.Run(() =>
             {
 
