@@ -8,6 +8,8 @@ using System.Threading;
 using Android;
 using Android.Runtime;
 using DynamicTemplateMaker.Droid;
+using DynamicTemplateMaker.Logic.Database.Entities;
+using DynamicTemplateMaker.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -131,6 +133,20 @@ namespace DynamicTemplateMaker.Tests
                 Nav.Navigation.PopModalAsync(false).Wait();
             Nav.PopToRootAsync(false).Wait();
             App.Home.IsPresented = false;
+        }
+
+        /// <summary>The views of type T on the page.</summary>
+        public static IEnumerable<T> All<T>(Element page) => ((IElementController)page).Descendants().OfType<T>();
+
+        public static Button Button(Element page, string text) => All<Button>(page).First(x => x.Text == text);
+
+        /// <summary>Taps a template on the home page, answers "Later" if asked to register first, and gives the wizard.</summary>
+        public static Wizard OpenTemplate(string name)
+        {
+            TapRow(Find<ListView>(Nav.RootPage, "listViewTemplates"), x => ((Template)x).Name == name);
+            WaitFor(() => Current is Wizard || Dialogs.Open.Any(), 10, "the wizard");
+            if (!(Current is Wizard)) Answer("Later");
+            return WaitForPage<Wizard>();
         }
     }
 }
