@@ -742,6 +742,7 @@ namespace DynamicTemplateMaker.Views
         {
             // The export runs on a worker thread so the UI stays responsive. It uses the output
             // field as it stands when the task starts.
+            UpdateOutput();
             await Task.Run(() =>
             {
                 ProposalFunctions.ExportAsWord(output);
@@ -751,6 +752,7 @@ namespace DynamicTemplateMaker.Views
 
         async Task<bool> PDFButton_Clicked(object sender, EventArgs e)
         {
+            UpdateOutput();
             await Task.Run(() =>
             {
 
