@@ -6,8 +6,11 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using Android;
+using Android.Content.PM;
 using Android.Runtime;
+using Android.Support.V4.Content;
 using DynamicTemplateMaker.Droid;
+using DynamicTemplateMaker.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -131,6 +134,50 @@ namespace DynamicTemplateMaker.Tests
                 Nav.Navigation.PopModalAsync(false).Wait();
             Nav.PopToRootAsync(false).Wait();
             App.Home.IsPresented = false;
+        }
+
+        /// <summary>The views of a kind under an element, in layout order.</summary>
+        public static IEnumerable<T> All<T>(Element root) => ((IElementController)root).Descendants().OfType<T>();
+
+        /// <summary>Proposal by sections with the first section chosen, shown on the output page.</summary>
+        public static Wizard OutputPage()
+        {
+            Home();
+            Click(All<Button>(Nav.CurrentPage).First(b => b.Text == "By Sections"));
+            var wizard = WaitForPage<Wizard>();
+            TapRow(All<ListView>(wizard.CurrentPage).First(), x => true);
+            Activate(wizard.ToolbarItems, "Next");
+            return wizard;
+        }
+
+        /// <summary>Long-presses the row and taps its context menu item.</summary>
+        public static void ContextAction(ListView list, Func<object, bool> which, string text)
+        {
+            var cell = ((ITemplatedItemsView<Cell>)list).TemplatedItems.First(c => which(c.BindingContext));
+            ((IMenuItemController)cell.ContextActions.First(m => m.Text == text)).Activate();
+        }
+
+        /// <summary>
+        /// Runs an export and returns its file once the viewer intent for it is shown. While the storage
+        /// permission is not granted (the first export of the process), it checks the ask: Deny writes
+        /// nothing, the next try's Allow writes the file.
+        /// </summary>
+        public static string Export(string name, Action export)
+        {
+            var file = Path.Combine(External, "PrintOutput", name);
+            if (File.Exists(file)) File.Delete(file);
+            var lines = Mark();
+            if (ContextCompat.CheckSelfPermission(MainActivitySingleton.AppActivity, Manifest.Permission.WriteExternalStorage) != Permission.Granted)
+            {
+                export();
+                Assert.Equal("Permission", Answer("Deny").Kind);
+                Assert.False(File.Exists(file));
+                export();
+                Assert.Equal("Permission", Answer("Allow").Kind);
+            }
+            else export();
+            WaitFor(() => lines().Any(l => l.StartsWith("Intent: android.intent.action.VIEW") && l.Contains("data=content://com.quickproposal.launcher.fileprovider/") && l.Contains(name)), 20, name + " to be opened");
+            return file;
         }
     }
 }
