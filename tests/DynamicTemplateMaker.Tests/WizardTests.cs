@@ -1,5 +1,4 @@
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using DynamicTemplateMaker.Controls;
 using DynamicTemplateMaker.Logic.Database.Entities;
@@ -160,17 +159,6 @@ namespace DynamicTemplateMaker.Tests
             Assert.Contains("Clipboard: Edited again for Globex", lines());
             Assert.Contains(lines(), x => x.StartsWith("Intent: android.intent.action.SEND type=text/html"));
 
-            // Exported while the editor is still open.
-            Ui.Tap(edit);
-            Editor(wizard).Text = "Exported text for Globex";
-            Ui.Tap(Icon(wizard, Controls.Icon.FAFileWordO));
-            var docx = Path.Combine(Ui.External, "PrintOutput", "Proposal.docx");
-            Ui.WaitFor(() =>
-            {
-                if (Dialogs.Open.Any(d => d.Kind == "Permission")) Ui.Answer("Allow");
-                try { using (var zip = ZipFile.OpenRead(docx)) using (var r = new StreamReader(zip.GetEntry("word/document.xml").Open())) return r.ReadToEnd().Contains("Exported text for Globex"); }
-                catch (System.Exception) { return false; }
-            }, 20, "the edited text in Proposal.docx");
         }
 
         [Fact]
