@@ -64,6 +64,7 @@ namespace DynamicTemplateMaker.Tests
         public void Dispose()
         {
             if (server != null && !server.HasExited) server.Kill();
+            Directory.Delete(Device, true);
         }
     }
 
