@@ -132,5 +132,25 @@ namespace DynamicTemplateMaker.Tests
             Nav.PopToRootAsync(false).Wait();
             App.Home.IsPresented = false;
         }
+
+        /// <summary>The newest e-mail in the device's outbox sent to the address, as its text.</summary>
+        public static string Mail(string to) => Directory.GetFiles(Path.Combine(Device, "outbox"), "*.eml")
+            .OrderBy(f => f).Select(File.ReadAllText).LastOrDefault(m => m.Split('\n')[1].Contains(to));
+
+        /// <summary>Asks the e-mail page to send the code and reads the code from the mail.</summary>
+        public static string SendCode(Page page, string email)
+        {
+            Find<Entry>(page, "txtEmail").Text = email;
+            Click(Find<Button>(page, "btnOk"));
+            WaitFor(() => Find<Label>(page, "lblCodeSent").IsVisible, 10, "the code to be sent");
+            return System.Text.RegularExpressions.Regex.Match(Mail(email), @"code is - (\d+)").Groups[1].Value;
+        }
+
+        /// <summary>Opens the side menu and taps the row with the text.</summary>
+        public static void Menu(string text)
+        {
+            App.Home.IsPresented = true;
+            TapRow(Find<ListView>(App.LeftNavigationRef, "listViewMenus"), x => (string)x == text);
+        }
     }
 }
