@@ -134,7 +134,7 @@ namespace DynamicTemplateMaker.Tests
         }
 
         /// <summary>The newest e-mail in the device's outbox sent to the address, as its text.</summary>
-        public static string Mail(string to) => Directory.GetFiles(Path.Combine(Device, "outbox"), "*.eml")
+        public static string Mail(string to) => Directory.CreateDirectory(Path.Combine(Device, "outbox")).GetFiles("*.eml").Select(f => f.FullName)
             .OrderBy(f => f).Select(File.ReadAllText).LastOrDefault(m => m.Split('\n')[1].Contains(to));
 
         /// <summary>Asks the e-mail page to send the code and reads the code from the mail.</summary>
