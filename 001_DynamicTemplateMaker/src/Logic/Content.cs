@@ -82,7 +82,8 @@ namespace DynamicTemplateMaker.Logic
             var templateCategoryMapping = new TemplateCategoryMapping()
             {
                 TemplateId = templateId,
-                CategoryId = tempCat.Id
+                CategoryId = tempCat.Id,
+                Sequence = sequence
             };
             templateCategoryMapping.Save();
             return tempCat.Id;
