@@ -66,8 +66,8 @@ namespace DynamicTemplateMaker.Tests
                     .GetStringAsync("http://localhost:5080/api/DataSync/RestoreUserData?providerKey=" + key).Result);
                 var db = BaseRepository.connection;
                 Assert.Equal("backup@example.com", kept.AppData.Email);
-                Assert.Equal(db.Table<Template>().ToList().Select(x => x.Name), kept.Templates.Select(x => x.Name));
-                Assert.Equal(db.Table<TemplateSection>().ToList().Select(x => x.Content), kept.Sections.Select(x => x.Content));
+                Assert.Equal(db.Table<Template>().ToList().Select(x => x.Name).OrderBy(x => x), kept.Templates.Select(x => x.Name).OrderBy(x => x));
+                Assert.Equal(db.Table<TemplateSection>().ToList().Select(x => x.Content).OrderBy(x => x), kept.Sections.Select(x => x.Content).OrderBy(x => x));
                 Assert.Equal(db.Table<TemplateCategoryMapping>().Count(), kept.TemplateCategoryMappings.Count());
                 Assert.Equal(db.Table<CategorySectionMapping>().Count(), kept.CategorySectionMappings.Count());
 
