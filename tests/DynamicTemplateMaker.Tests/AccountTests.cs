@@ -67,7 +67,7 @@ namespace DynamicTemplateMaker.Tests
             Ui.Click(Ui.Find<Button>(login, "btnOk"));
 
             var list = Ui.Find<ListView>(Ui.WaitForPage<TemplateListGlobal>(), "listViewTemplates");
-            Ui.WaitFor(() => list.ItemsSource != null, 10, "the account's templates");
+            Ui.WaitFor(() => list.IsVisible, 10, "the account's templates");
             var rows = list.ItemsSource.Cast<TemplateDetail>().ToList();
             Assert.Equal(new[] { "Website Redesign", "Mobile App Development" }, rows.Select(x => x.Name));
 

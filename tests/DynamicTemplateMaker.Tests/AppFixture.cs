@@ -135,7 +135,7 @@ namespace DynamicTemplateMaker.Tests
 
         /// <summary>The newest e-mail in the device's outbox sent to the address, as its text.</summary>
         public static string Mail(string to) => Directory.CreateDirectory(Path.Combine(Device, "outbox")).GetFiles("*.eml").Select(f => f.FullName)
-            .OrderBy(f => f).Select(File.ReadAllText).LastOrDefault(m => m.Split('\n')[1].Contains(to));
+            .OrderBy(f => f).Select(File.ReadAllText).LastOrDefault(m => m.Split('\n').Any(x => x.StartsWith("To: ") && x.Contains(to)));
 
         /// <summary>Asks the e-mail page to send the code and reads the code from the mail.</summary>
         public static string SendCode(Page page, string email)

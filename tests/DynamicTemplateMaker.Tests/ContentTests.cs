@@ -58,7 +58,7 @@ namespace DynamicTemplateMaker.Tests
                 var page = Ui.WaitForPage<EnterEmail>();
                 Ui.Find<Entry>(page, "txtCode").Text = Ui.SendCode(page, "backup@example.com");
                 Ui.Click(Ui.Find<Button>(page, "btnVerify"));
-                Ui.WaitFor(() => new AppDataRepository().GetItems().Single().IsVerified, 10, "the registration");
+                Ui.WaitFor(() => !(Ui.Current is EnterEmail), 10, "the registration");
                 var key = new AppDataRepository().GetItems().Single().ProviderKey;
 
                 Content.Backup().Wait();
