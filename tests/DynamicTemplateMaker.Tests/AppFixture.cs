@@ -192,5 +192,25 @@ namespace DynamicTemplateMaker.Tests
             WaitFor(() => lines().Any(l => l.StartsWith("Intent: android.intent.action.VIEW") && l.Contains("data=content://com.quickproposal.launcher.fileprovider/") && l.Contains(name)), 20, name + " to be opened");
             return file;
         }
+
+        /// <summary>The newest e-mail in the device's outbox sent to the address, as its text.</summary>
+        public static string Mail(string to) => Directory.CreateDirectory(Path.Combine(Device, "outbox")).GetFiles("*.eml").Select(f => f.FullName)
+            .OrderBy(f => f).Select(File.ReadAllText).LastOrDefault(m => m.Split('\n').Any(x => x.StartsWith("To: ") && x.Contains(to)));
+
+        /// <summary>Asks the e-mail page to send the code and reads the code from the mail.</summary>
+        public static string SendCode(Page page, string email)
+        {
+            Find<Entry>(page, "txtEmail").Text = email;
+            Click(Find<Button>(page, "btnOk"));
+            WaitFor(() => Find<Label>(page, "lblCodeSent").IsVisible, 10, "the code to be sent");
+            return System.Text.RegularExpressions.Regex.Match(Mail(email), @"code is - (\d+)").Groups[1].Value;
+        }
+
+        /// <summary>Opens the side menu and taps the row with the text.</summary>
+        public static void Menu(string text)
+        {
+            App.Home.IsPresented = true;
+            TapRow(Find<ListView>(App.LeftNavigationRef, "listViewMenus"), x => (string)x == text);
+        }
     }
 }
