@@ -132,5 +132,47 @@ namespace DynamicTemplateMaker.Tests
             Nav.PopToRootAsync(false).Wait();
             App.Home.IsPresented = false;
         }
+
+        /// <summary>Opens the side menu and taps its row.</summary>
+        public static void Menu(string text)
+        {
+            App.Home.IsPresented = true;
+            TapRow(Find<ListView>(App.LeftNavigationRef, "listViewMenus"), x => (string)x == text);
+        }
+
+        /// <summary>The row's cell as the list builds it for the screen.</summary>
+        public static Cell Row(ListView list, Func<object, bool> which)
+        {
+            var index = list.ItemsSource.Cast<object>().ToList().FindIndex(x => which(x));
+            if (index < 0) throw new InvalidOperationException("row not found");
+            return ((ITemplatedItemsView<Cell>)list).TemplatedItems[index];
+        }
+
+        /// <summary>Long-presses the row and picks its context menu item.</summary>
+        public static void RowAction(ListView list, Func<object, bool> which, string text) =>
+            ((IMenuItemController)Row(list, which).ContextActions.First(x => x.Text == text)).Activate();
+
+        static ListView Choices(Element page) => ((IElementController)page).Descendants().OfType<ListView>().First(l => l.Parent is ContentView);
+
+        /// <summary>The names in the page's (only) multi-select list, or only those switched on.</summary>
+        public static List<string> Options(Element page, bool on = false) =>
+            Choices(page).ItemsSource.Cast<dynamic>().Where(x => !on || (bool)x.IsSelected).Select(x => (string)x.Item.Name).ToList();
+
+        /// <summary>Flips the switch of a row in the page's (only) multi-select list.</summary>
+        public static void Toggle(Element page, Func<object, bool> which)
+        {
+            var list = Choices(page);
+            var toggle = ((RelativeLayout)((ViewCell)Row(list, x => which(((dynamic)x).Item))).View).Children.OfType<Xamarin.Forms.Switch>().First();
+            toggle.IsToggled = !toggle.IsToggled;
+        }
+
+        /// <summary>Taps the page's floating add button.</summary>
+        public static void Add(Page page) => Tap(Find<AbsoluteLayout>(page, "pageLayout").Children.OfType<DynamicTemplateMaker.Views.FloatingActionButtonView>().First());
+
+        public static void Click(Element page, string text) => Click(((IElementController)page).Descendants().OfType<Button>().First(b => b.Text == text));
+
+        public static void Back() => Nav.PopAsync(false).Wait();
+
+        public static List<T> Items<T>(ListView list) => list.ItemsSource.Cast<T>().ToList();
     }
 }

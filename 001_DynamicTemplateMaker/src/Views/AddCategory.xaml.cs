@@ -136,6 +136,7 @@ namespace DynamicTemplateMaker.Views
             if (mode == "add" && category == null)
             {
                 category = new TemplateCategory { Name = txtTitle.Text };
+                BindingContext = category;
             }
             category.Save();
         }

@@ -122,6 +122,7 @@ namespace DynamicTemplateMaker.Views
                                 {
                                     Name = txtTitle.Text,
                                 };
+                BindingContext = template;
 
             }
             // In edit mode only category toggles change data; the title box is not copied back

@@ -99,6 +99,9 @@ namespace DynamicTemplateMaker.Views
         void ClearAll(object sender, EventArgs e)
         {
             repo.Clear();
+            // Their links go too, so a new section type reusing an old Id starts with none.
+            new TemplateCategoryMappingRepository().Clear();
+            new CategorySectionMappingRepository().Clear();
             RefreshList();
         }
 

@@ -100,6 +100,7 @@ namespace DynamicTemplateMaker.Views
         {
             TemplateSectionRepository r = new TemplateSectionRepository();
             r.Clear();
+            new CategorySectionMappingRepository().Clear();
             listViewSections.ItemsSource = r.GetItems();
         }
 

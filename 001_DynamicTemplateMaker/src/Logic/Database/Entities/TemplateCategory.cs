@@ -73,7 +73,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
 
         /// <summary>
         /// Insert stores only the name, so a new category's Sequence is whatever the repository
-        /// assigns. Updates write the Sequence.
+        /// assigns (its Id), taken back here so a later update keeps it. Updates write the Sequence.
         /// </summary>
         public void Save()
         {
@@ -81,6 +81,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             {
                 repo.Insert(this.Name);
                 this.Id = repo.GetMaxId();
+                this.Sequence = this.Id;
             }
             else
             {
@@ -89,13 +90,15 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Section links are deleted before the category row, so no mapping is left referring to a
-        /// deleted category.
+        /// Section and template links are deleted before the category row, so no mapping is left
+        /// referring to a deleted category.
         /// </summary>
         public void Delete()
         {
             var sectionRepo = new CategorySectionMappingRepository();
             sectionRepo.DeleteCategorySections(this.Id);
+            foreach (var mapping in new TemplateCategoryMappingRepository().GetItems())
+                if (mapping.CategoryId == this.Id) mapping.Delete();
             repo.DeleteItem(this.Id);
         }
 

@@ -109,8 +109,13 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
         }
 
+        /// <summary>
+        /// Its links to section types go with it, so no mapping is left referring to it.
+        /// </summary>
         public void Delete()
         {
+            foreach (var mapping in new CategorySectionMappingRepository().GetItems())
+                if (mapping.SectionId == this.Id) mapping.Delete();
             repo.DeleteItem(this.Id);
         }
 
