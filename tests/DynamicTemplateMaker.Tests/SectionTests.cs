@@ -54,13 +54,13 @@ namespace DynamicTemplateMaker.Tests
             Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 Gamma");
             var edit = Ui.WaitForPage<AddSection>();
             Assert.Equal("Gamma body", Ui.Find<Editor>(edit, "txtContent").Text);
-            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 Gamma Edited";
-            Ui.Find<Editor>(edit, "txtContent").Text = "Gamma body, edited";
+            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 GAMMA";
+            Ui.Find<Editor>(edit, "txtContent").Text = "GAMMA BODY";
             Ui.Click(edit, "Save");
             Ui.WaitForPage<ManageSections>();
-            Assert.Equal("Gamma body, edited", Ui.Items<TemplateSection>(list).Single(x => x.Name == "T3 Gamma Edited").Content);
+            Assert.Equal("GAMMA BODY", Ui.Items<TemplateSection>(list).Single(x => x.Name == "T3 GAMMA").Content);
 
-            Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 Gamma Edited");
+            Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 GAMMA");
             Ui.Click(Ui.WaitForPage<AddSection>(), "Delete");
             Ui.WaitForPage<ManageSections>();
             Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Delta", "Delete");

@@ -68,13 +68,13 @@ namespace DynamicTemplateMaker.Tests
             Ui.TapRow(list, x => ((TemplateCategory)x).Name == "T3 Alpha");
             var edit = Ui.WaitForPage<AddCategory>();
             Assert.Equal(new[] { "T3 Alpha Section" }, Ui.Options(edit, true));
-            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 Alpha Edited";
+            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 ALPHA";
             Ui.Click(edit, "Save");
             Ui.WaitForPage<ManageCategories>();
-            Assert.Contains("T3 Alpha Edited", Names(list));
+            Assert.Contains("T3 ALPHA", Names(list));
 
             // The section goes on Sections while the section type's editor waits below.
-            Ui.TapRow(list, x => ((TemplateCategory)x).Name == "T3 Alpha Edited");
+            Ui.TapRow(list, x => ((TemplateCategory)x).Name == "T3 ALPHA");
             edit = Ui.WaitForPage<AddCategory>();
             Ui.Tap(Ui.Find<View>(edit, "pencilIcon"));
             Ui.RowAction(Ui.Find<ListView>(Ui.WaitForPage<ManageSections>(), "listViewSections"), x => ((TemplateSection)x).Name == "T3 Alpha Section", "Delete");

@@ -41,17 +41,17 @@ namespace DynamicTemplateMaker.Tests
             Ui.TapRow(list, x => ((Template)x).Name == "T3 Tender Offer");
             var edit = Ui.WaitForPage<AddTemplate>();
             Assert.Equal("Edit Template", edit.Title);
-            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 Tender Final";
+            Ui.Find<Entry>(edit, "txtTitle").Text = "T3 TENDER OFFER";
             Ui.Click(edit, "Save");
             Ui.WaitForPage<ManageTemplates>();
-            Assert.Contains("T3 Tender Final", Ui.Items<Template>(list).Select(x => x.Name));
-            Assert.NotNull(Stored("T3 Tender Final"));
+            Assert.Contains("T3 TENDER OFFER", Ui.Items<Template>(list).Select(x => x.Name));
+            Assert.NotNull(Stored("T3 TENDER OFFER"));
 
-            Ui.TapRow(list, x => ((Template)x).Name == "T3 Tender Final");
+            Ui.TapRow(list, x => ((Template)x).Name == "T3 TENDER OFFER");
             Ui.Click(Ui.WaitForPage<AddTemplate>(), "Delete");
             Ui.WaitForPage<ManageTemplates>();
-            Assert.DoesNotContain("T3 Tender Final", Ui.Items<Template>(list).Select(x => x.Name));
-            Assert.Null(Stored("T3 Tender Final"));
+            Assert.DoesNotContain("T3 TENDER OFFER", Ui.Items<Template>(list).Select(x => x.Name));
+            Assert.Null(Stored("T3 TENDER OFFER"));
             Assert.Empty(Mappings(template.Id));
         }
 

@@ -52,7 +52,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
                 if (value == null && this._Value == null)
                     return;
 
-                if (value != null && value.Equals(this._Value, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Value, StringComparison.Ordinal))
                     return;
 
                 this._Value = value;

@@ -1,0 +1,75 @@
+using System.Linq;
+using DynamicTemplateMaker.Controls;
+using DynamicTemplateMaker.Logic;
+using DynamicTemplateMaker.Logic.Database.Entities;
+using DynamicTemplateMaker.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace DynamicTemplateMaker.Tests
+{
+    [Collection("App")]
+    public class ProfileTests
+    {
+        static AddSection NewSection(string content)
+        {
+            Ui.Home();
+            Ui.Menu("Sections");
+            Ui.Add(Ui.WaitForPage<ManageSections>());
+            var add = Ui.WaitForPage<AddSection>();
+            Ui.Find<AdvancedEditor>(add, "txtContent").Text = content;
+            return add;
+        }
+
+        static ListView OpenFields(AddSection add)
+        {
+            Ui.Click(add, "Insert Profile Field");
+            return Ui.Find<ListView>(Ui.WaitForPage<ProfileFieldList>(), "listViewFields");
+        }
+
+        static string Value(string field) => UserProfileManager.Fields.SingleOrDefault(x => x.FieldName == field)?.Value;
+
+        [Fact]
+        public void InsertProfileFieldPutsItAtTheCursor()
+        {
+            var add = NewSection("Call me. Regards, <<Name>>");
+            var editor = Ui.Find<AdvancedEditor>(add, "txtContent");
+            editor.Focus();
+            ((EditorRenderer)Platform.GetRenderer(editor)).Control.SetSelection(8);
+            var list = OpenFields(add);
+            Ui.TapRow(list, x => ((UserProfileSection)x).FieldName == "Phone");
+            Ui.Click(list.Parent, "OK");
+            Ui.WaitForPage<AddSection>();
+            Assert.Equal("Call me.<<Phone>> Regards, <<Name>>", editor.Text);
+        }
+
+        [Fact]
+        public void ProfileFieldListAddsEditsAndDeletesFields()
+        {
+            var add = NewSection("Body ");
+            var list = OpenFields(add);
+            Ui.Click(list.Parent, "Add New");
+            Ui.Find<Entry>(list.Parent, "txtNewFieldName").Text = "T3 Field";
+            Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text = "first value";
+            Ui.Click(list.Parent, "OK");
+            Ui.WaitForPage<AddSection>();
+            Assert.Equal("first value", Value("T3 Field"));
+            Assert.Contains("<<T3 Field>>", Ui.Find<AdvancedEditor>(add, "txtContent").Text);
+
+            list = OpenFields(add);
+            Ui.TapRow(list, x => ((UserProfileSection)x).FieldName == "T3 Field");
+            Assert.Equal("first value", Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text);
+            Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text = "First Value";
+            Ui.Click(list.Parent, "OK");
+            Ui.WaitForPage<AddSection>();
+            Assert.Equal("First Value", Value("T3 Field"));
+
+            list = OpenFields(add);
+            Assert.Equal("First Value", Ui.Items<UserProfileSection>(list).Single(x => x.FieldName == "T3 Field").Value);
+            Ui.RowAction(list, x => ((UserProfileSection)x).FieldName == "T3 Field", "Delete");
+            Assert.DoesNotContain("T3 Field", Ui.Items<UserProfileSection>(list).Select(x => x.FieldName));
+            Assert.Null(Value("T3 Field"));
+        }
+    }
+}
