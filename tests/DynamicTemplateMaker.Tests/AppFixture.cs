@@ -174,5 +174,14 @@ namespace DynamicTemplateMaker.Tests
         public static void Back() => Nav.PopAsync(false).Wait();
 
         public static List<T> Items<T>(ListView list) => list.ItemsSource.Cast<T>().ToList();
+
+        /// <summary>Taps the home template; answers "Later" if the register prompt comes first.</summary>
+        public static DynamicTemplateMaker.Views.Wizard OpenTemplate(string name)
+        {
+            TapRow(Find<ListView>(App.StartPageRef, "listViewTemplates"), x => ((DynamicTemplateMaker.Logic.Database.Entities.Template)x).Name == name);
+            WaitFor(() => Current is DynamicTemplateMaker.Views.Wizard || Dialogs.Open.Any(d => d.Title == "Info"), 10, "the wizard or the register prompt");
+            if (Dialogs.Open.Any(d => d.Title == "Info")) Answer("Later");
+            return WaitForPage<DynamicTemplateMaker.Views.Wizard>();
+        }
     }
 }

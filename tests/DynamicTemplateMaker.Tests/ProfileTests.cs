@@ -2,6 +2,7 @@ using System.Linq;
 using DynamicTemplateMaker.Controls;
 using DynamicTemplateMaker.Logic;
 using DynamicTemplateMaker.Logic.Database.Entities;
+using DynamicTemplateMaker.Logic.Database.Repositories;
 using DynamicTemplateMaker.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -70,6 +71,41 @@ namespace DynamicTemplateMaker.Tests
             Ui.RowAction(list, x => ((UserProfileSection)x).FieldName == "T3 Field", "Delete");
             Assert.DoesNotContain("T3 Field", Ui.Items<UserProfileSection>(list).Select(x => x.FieldName));
             Assert.Null(Value("T3 Field"));
+        }
+
+        [Fact]
+        public void ProfileWizardShowsEveryFieldAndSaveFeedsTheProposal()
+        {
+            Ui.Home();
+            Ui.Click(App.StartPageRef, "Profile");
+            var wizard = Ui.WaitForPage<UserProfileWizard>();
+            var views = ((Layout<View>)((ScrollView)((ContentPage)wizard.Children.Single()).Content).Content).Children.ToList();
+            var original = Value("Company Name");
+            foreach (var field in UserProfileManager.Fields)
+            {
+                var heading = views.FindIndex(x => (x as Label)?.Text == field.FieldName);
+                Assert.Equal(field.Value ?? "", ((Entry)views[heading + 2]).Text ?? "");
+            }
+            Assert.Equal("Save", ((Button)views.Last()).Text);
+            Assert.Empty(wizard.ToolbarItems);
+            try
+            {
+                ((Entry)views[views.FindIndex(x => (x as Label)?.Text == "Company Name") + 2]).Text = "T3 Widgets Ltd";
+                Ui.Click((Button)views.Last());
+                Ui.WaitForPage<StartPage>();
+                Assert.Equal("T3 Widgets Ltd", BaseRepository.connection.Table<UserProfileSection>().ToList().Single(x => x.FieldName == "Company Name").Value);
+
+                var proposal = Ui.OpenTemplate("Sales Manager Cover Letter");
+                Ui.Toggle(proposal.Children[0], x => ((TemplateSection)x).Name == "Introduction - Opening");
+                proposal.CurrentPage = proposal.Children.Last();
+                Assert.Contains(((IElementController)proposal.CurrentPage).Descendants().OfType<Label>(), x => x.Text?.Contains("at T3 Widgets Ltd,") == true);
+            }
+            finally
+            {
+                var field = UserProfileManager.Fields.Single(x => x.FieldName == "Company Name");
+                field.Value = original;
+                UserProfileManager.UpdateField(field);
+            }
         }
     }
 }

@@ -96,5 +96,23 @@ namespace DynamicTemplateMaker.Tests
             Assert.DoesNotContain("T3 Pitch", Ui.Items<Template>(Ui.Find<ListView>(App.StartPageRef, "listViewTemplates")).Select(x => x.Name));
             Assert.Null(Stored("T3 Pitch"));
         }
+
+        [Fact]
+        public void DeleteOnAnUnsavedNewItemLeavesThePage()
+        {
+            Ui.Home();
+            Ui.Add(App.StartPageRef);
+            Ui.Click(Ui.WaitForPage<AddTemplate>(), "Delete");
+            Ui.WaitForPage<StartPage>();
+            Ui.Menu("Section Types");
+            Ui.Add(Ui.WaitForPage<ManageCategories>());
+            Ui.Click(Ui.WaitForPage<AddCategory>(), "Delete");
+            Ui.WaitForPage<ManageCategories>();
+            Ui.Home();
+            Ui.Menu("Sections");
+            Ui.Add(Ui.WaitForPage<ManageSections>());
+            Ui.Click(Ui.WaitForPage<AddSection>(), "Delete");
+            Ui.WaitForPage<ManageSections>();
+        }
     }
 }

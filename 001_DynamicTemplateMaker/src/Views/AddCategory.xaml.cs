@@ -143,6 +143,7 @@ namespace DynamicTemplateMaker.Views
 
         void DeleteCategory(object sender, EventArgs e)
         {
+            if (category == null) { CancelMe(sender, e); return; }
             // The mappings are removed after the category, using the Id the category still holds
             // in memory.
             category.Delete();

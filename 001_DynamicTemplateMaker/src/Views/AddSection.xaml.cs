@@ -51,6 +51,7 @@ namespace DynamicTemplateMaker.Views
 
         void DeleteSection(object sender, EventArgs e)
         {
+            if (section == null) { GoBack(); return; }
             section.Delete();
             RefreshParent();
             GoBack();

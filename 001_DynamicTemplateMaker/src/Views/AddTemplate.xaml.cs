@@ -132,6 +132,8 @@ namespace DynamicTemplateMaker.Views
 
         void DeleteTemplate(object sender, EventArgs e)
         {
+            // Nothing is stored yet on an unsaved new template, so Delete just leaves the page.
+            if (template == null) { CancelMe(sender, e); return; }
             // Mapping rows are removed by the template Id, which is still read after Delete.
             template.Delete();
             TemplateCategoryMappingRepository repo = new TemplateCategoryMappingRepository();

@@ -110,8 +110,8 @@ namespace DynamicTemplateMaker.Views
             if (App.Home.HomeNavigation.CurrentPage is UserProfileWizard)
             {
                 // Next is added only when the toolbar is empty, so returning to the wizard does
-                // not duplicate items.
-                if (ToolbarItems.Count() == 0)
+                // not duplicate items, and only when there is a next page.
+                if (ToolbarItems.Count() == 0 && contentPages.Count() > 1)
                         this.ToolbarItems.Add(nextLink);
             }
             else
