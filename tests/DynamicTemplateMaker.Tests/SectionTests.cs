@@ -39,16 +39,18 @@ namespace DynamicTemplateMaker.Tests
             Ui.Click(add, "Save");
             Ui.WaitForPage<ManageSections>();
             AddSection(page, "T3 Delta", "Delta body");
+            AddSection(page, "T3 Epsilon", "Epsilon body");
+            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Delta", "Delete");
 
             var before = Names(list);
             var gamma = before.IndexOf("T3 Gamma");
-            Assert.Equal(gamma + 1, before.IndexOf("T3 Delta"));
-            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Delta", "Move Up");
+            Assert.Equal(gamma + 1, before.IndexOf("T3 Epsilon"));
+            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Epsilon", "Move Up");
             var swapped = before.ToList();
-            swapped[gamma] = "T3 Delta";
+            swapped[gamma] = "T3 Epsilon";
             swapped[gamma + 1] = "T3 Gamma";
             Assert.Equal(swapped, Names(list));
-            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Delta", "Move Down");
+            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Epsilon", "Move Down");
             Assert.Equal(before, Names(list));
 
             Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 Gamma");
@@ -63,7 +65,7 @@ namespace DynamicTemplateMaker.Tests
             Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 GAMMA");
             Ui.Click(Ui.WaitForPage<AddSection>(), "Delete");
             Ui.WaitForPage<ManageSections>();
-            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Delta", "Delete");
+            Ui.RowAction(list, x => ((TemplateSection)x).Name == "T3 Epsilon", "Delete");
             Assert.Equal(before.Where(x => !x.StartsWith("T3 ")), Names(list));
         }
 

@@ -53,16 +53,18 @@ namespace DynamicTemplateMaker.Tests
             Ui.Click(add, "Save");
             Ui.WaitForPage<ManageCategories>();
             AddType(page, "T3 Beta", "Introduction - Motivation");
+            AddType(page, "T3 Gamma", "Introduction - Motivation");
+            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Beta", "Delete");
 
             var before = Names(list);
             var alpha = before.IndexOf("T3 Alpha");
-            Assert.Equal(alpha + 1, before.IndexOf("T3 Beta"));
-            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Beta", "Move Up");
+            Assert.Equal(alpha + 1, before.IndexOf("T3 Gamma"));
+            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Gamma", "Move Up");
             var swapped = before.ToList();
-            swapped[alpha] = "T3 Beta";
+            swapped[alpha] = "T3 Gamma";
             swapped[alpha + 1] = "T3 Alpha";
             Assert.Equal(swapped, Names(list));
-            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Beta", "Move Down");
+            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Gamma", "Move Down");
             Assert.Equal(before, Names(list));
 
             Ui.TapRow(list, x => ((TemplateCategory)x).Name == "T3 Alpha");
@@ -82,7 +84,7 @@ namespace DynamicTemplateMaker.Tests
             Assert.DoesNotContain("T3 Alpha Section", Ui.Options(Ui.WaitForPage<AddCategory>()));
             Ui.Click(edit, "Delete");
             Ui.WaitForPage<ManageCategories>();
-            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Beta", "Delete");
+            Ui.RowAction(list, x => ((TemplateCategory)x).Name == "T3 Gamma", "Delete");
             Assert.Equal(before.Where(x => !x.StartsWith("T3 ")), Names(list));
         }
 

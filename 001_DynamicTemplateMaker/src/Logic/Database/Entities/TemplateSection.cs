@@ -2,6 +2,7 @@ using System;
 namespace DynamicTemplateMaker.Logic.Database.Entities
 {
     using System.ComponentModel;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using DynamicTemplateMaker.Logic.Database.Repositories;
     using SQLite;
@@ -120,12 +121,13 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Swaps Sequence with the section one position above, for example 4 and 3. It returns
+        /// Swaps Sequence with the section nearest above, for example 4 and 3. It returns
         /// early at the top.
+        /// Deleted rows leave gaps in the sequence, which the search steps over.
         /// </summary>
         public void MoveUp()
         {
-            var upperRecord = repo.GetItemBySequence(this.Sequence - 1);
+            var upperRecord = repo.GetItems().LastOrDefault(x => x.Sequence < this.Sequence);
             if (upperRecord == null)
                 return;
             upperRecord.Sequence = this.Sequence;
@@ -140,7 +142,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         /// </summary>
         public void MoveDown()
         {
-            var lowerRecord = repo.GetItemBySequence(this.Sequence + 1);
+            var lowerRecord = repo.GetItems().FirstOrDefault(x => x.Sequence > this.Sequence);
             if (lowerRecord == null)
                 return;
             lowerRecord.Sequence = this.Sequence;
