@@ -179,8 +179,8 @@ namespace DynamicTemplateMaker.Tests
         public static DynamicTemplateMaker.Views.Wizard OpenTemplate(string name)
         {
             TapRow(Find<ListView>(App.StartPageRef, "listViewTemplates"), x => ((DynamicTemplateMaker.Logic.Database.Entities.Template)x).Name == name);
-            WaitFor(() => Current is DynamicTemplateMaker.Views.Wizard || Dialogs.Open.Any(d => d.Title == "Info"), 10, "the wizard or the register prompt");
-            if (Dialogs.Open.Any(d => d.Title == "Info")) Answer("Later");
+            WaitFor(() => Current is DynamicTemplateMaker.Views.Wizard || Dialogs.Open.Any(d => d.Message == "Register with us using your Email."), 10, "the wizard or the register prompt");
+            if (Dialogs.Open.Any(d => d.Message == "Register with us using your Email.")) Answer("Later");
             return WaitForPage<DynamicTemplateMaker.Views.Wizard>();
         }
     }
