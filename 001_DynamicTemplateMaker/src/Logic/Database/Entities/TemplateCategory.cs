@@ -2,6 +2,7 @@ using System;
 namespace DynamicTemplateMaker.Logic.Database.Entities
 {
     using System.ComponentModel;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using DynamicTemplateMaker.Logic.Database.Repositories;
     using SQLite;
@@ -73,7 +74,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
 
         /// <summary>
         /// Insert stores only the name, so a new category's Sequence is whatever the repository
-        /// assigns. Updates write the Sequence.
+        /// assigns (its Id), taken back here so a later update keeps it. Updates write the Sequence.
         /// </summary>
         public void Save()
         {
@@ -81,6 +82,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             {
                 repo.Insert(this.Name);
                 this.Id = repo.GetMaxId();
+                this.Sequence = this.Id;
             }
             else
             {
@@ -89,23 +91,26 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Section links are deleted before the category row, so no mapping is left referring to a
-        /// deleted category.
+        /// Section and template links are deleted before the category row, so no mapping is left
+        /// referring to a deleted category.
         /// </summary>
         public void Delete()
         {
             var sectionRepo = new CategorySectionMappingRepository();
             sectionRepo.DeleteCategorySections(this.Id);
+            foreach (var mapping in new TemplateCategoryMappingRepository().GetItems())
+                if (mapping.CategoryId == this.Id) mapping.Delete();
             repo.DeleteItem(this.Id);
         }
 
         /// <summary>
-        /// Swaps Sequence with the category one step above, for example 5 and 4. It does nothing
+        /// Swaps Sequence with the category nearest above, for example 5 and 4. It does nothing
         /// when none exists.
+        /// Deleted rows leave gaps in the sequence, which the search steps over.
         /// </summary>
         public void MoveUp()
         {
-            var upperRecord = repo.GetItemBySequence(this.Sequence - 1);
+            var upperRecord = repo.GetItems().LastOrDefault(x => x.Sequence < this.Sequence);
             if (upperRecord == null)
                 return;
             upperRecord.Sequence = this.Sequence;
@@ -120,7 +125,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         /// </summary>
         public void MoveDown()
         {
-            var lowerRecord = repo.GetItemBySequence(this.Sequence + 1);
+            var lowerRecord = repo.GetItems().FirstOrDefault(x => x.Sequence > this.Sequence);
             if (lowerRecord == null)
                 return;
             lowerRecord.Sequence = this.Sequence;
