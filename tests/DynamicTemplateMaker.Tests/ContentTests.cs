@@ -26,19 +26,19 @@ namespace DynamicTemplateMaker.Tests
                 var templates = db.Table<Template>().ToList();
                 Assert.Equal(new[] { "Sales Manager Cover Letter", "Software Developer Cover Letter" }, templates.Select(x => x.Name));
                 // The Wizard shows a template's section types in the order of the mapping's Sequence,
-                // which is the number the asset folder starts with (Sales_Manager/3_Closing_Remarks: third).
+                // which is the number the asset folder starts with (Sales_Manager/2_Closing_Remarks: second).
                 var types = templates.Select(t => db.Table<TemplateCategoryMapping>().Where(x => x.TemplateId == t.Id).ToList()
                     .OrderBy(x => x.Sequence).Select(m => (m.Sequence, db.Get<TemplateCategory>(m.CategoryId))).ToList()).ToList();
-                Assert.Equal(new[] { (1, "Sales Manager - Introduction"), (2, "Sales Manager - Experience"), (3, "Sales Manager - Closing Remarks") },
+                Assert.Equal(new[] { (1, "Sales Manager - Introduction"), (2, "Sales Manager - Closing Remarks") },
                     types[0].Select(x => (x.Sequence, x.Item2.Name)));
                 Assert.Equal(new[] { (1, "Software Developer - Introduction"), (2, "Software Developer - Skills"), (3, "Software Developer - Closing Remarks") },
                     types[1].Select(x => (x.Sequence, x.Item2.Name)));
-                var closingId = types[0][2].Item2.Id;
+                var closingId = types[0][1].Item2.Id;
                 var closing = db.Table<CategorySectionMapping>().Where(x => x.CategoryId == closingId).ToList()
                     .Select(m => db.Get<TemplateSection>(m.SectionId)).ToList();
                 Assert.Equal(new[] { "Closing Remarks - Thank you", "Closing Remarks - Contact details" }, closing.Select(x => x.Name));
                 Assert.Equal(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Assets", "content", "proposal",
-                    "Sales_Manager", "3_Closing_Remarks", "1_thank_you.txt")), closing[0].Content);
+                    "Sales_Manager", "2_Closing_Remarks", "1_thank_you.txt")), closing[0].Content);
             }
             finally
             {

@@ -100,10 +100,10 @@ namespace DynamicTemplateMaker.Tests
                 Ui.Activate(page.ToolbarItems, "Clear All");
                 Assert.True(Ui.Find<Label>(page, "lblNoCategories").IsVisible);
                 Assert.False(list.IsVisible);
-                AddType(page, "T3 Fresh", "Experience - Team leadership");
+                AddType(page, "T3 Fresh", "Introduction - Team leadership");
                 Assert.Equal(new[] { "T3 Fresh" }, Names(list));
                 Ui.TapRow(list, x => ((TemplateCategory)x).Name == "T3 Fresh");
-                Assert.Equal(new[] { "Experience - Team leadership" }, Ui.Options(Ui.WaitForPage<AddCategory>(), true));
+                Assert.Equal(new[] { "Introduction - Team leadership" }, Ui.Options(Ui.WaitForPage<AddCategory>(), true));
             }
             finally
             {

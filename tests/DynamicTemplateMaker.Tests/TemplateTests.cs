@@ -27,12 +27,12 @@ namespace DynamicTemplateMaker.Tests
             Ui.Find<Entry>(add, "txtTitle").Text = "T3 Tender";
             Ui.Click(Ui.Button(add, "Save"));
             Assert.Equal("Please select one or more category", Ui.Answer("Ok").Message);
-            Ui.Toggle(add, x => ((TemplateCategory)x).Name == "Sales Manager - Experience");
+            Ui.Toggle(add, x => ((TemplateCategory)x).Name == "Sales Manager - Closing Remarks");
             Ui.Find<Entry>(add, "txtTitle").Text = "T3 Tender Offer";
             Ui.Click(Ui.Button(add, "Save"));
             Ui.WaitForPage<StartPage>();
             var template = Stored("T3 Tender Offer");
-            Assert.Equal("Sales Manager - Experience", Db.Find<TemplateCategory>(Mappings(template.Id).Single().CategoryId).Name);
+            Assert.Equal("Sales Manager - Closing Remarks", Db.Find<TemplateCategory>(Mappings(template.Id).Single().CategoryId).Name);
             Assert.Contains("T3 Tender Offer", Ui.Items<Template>(Ui.Find<ListView>(home, "listViewTemplates")).Select(x => x.Name));
 
             Ui.Tap(Ui.Find<View>(home, "iconEdit"));

@@ -41,22 +41,19 @@ namespace DynamicTemplateMaker.Tests
         {
             Ui.Home();
             var wizard = Ui.OpenTemplate("Sales Manager Cover Letter");
-            Assert.Equal(new[] { "Sales Manager - Introduction", "Sales Manager - Experience", "Sales Manager - Closing Remarks", "Proposal content" },
+            Assert.Equal(new[] { "Sales Manager - Introduction", "Sales Manager - Closing Remarks", "Proposal content" },
                 wizard.Children.Select(Title));
             Assert.Equal(new[] { "Next" }, wizard.ToolbarItems.Select(x => x.Text));
 
             Ui.Activate(wizard.ToolbarItems, "Next");
-            Ui.Activate(wizard.ToolbarItems, "Next");
             Assert.Equal(new[] { "Previous", "Next" }, wizard.ToolbarItems.Select(x => x.Text));
             Select(wizard.CurrentPage, "Closing Remarks - Contact details");
-            Ui.Activate(wizard.ToolbarItems, "Previous");
             Ui.Activate(wizard.ToolbarItems, "Previous");
             Select(wizard.CurrentPage, "Introduction - Opening");
             Select(wizard.CurrentPage, "Introduction - Motivation");
             Select(wizard.CurrentPage, "Introduction - Opening");
-            Assert.Equal(Content(wizard.Children[0], "Introduction - Motivation") + Nl2 + Content(wizard.Children[2], "Closing Remarks - Contact details") + Nl2, Output(wizard).Text);
+            Assert.Equal(Content(wizard.Children[0], "Introduction - Motivation") + Nl2 + Content(wizard.Children[1], "Closing Remarks - Contact details") + Nl2, Output(wizard).Text);
 
-            Ui.Activate(wizard.ToolbarItems, "Next");
             Ui.Activate(wizard.ToolbarItems, "Next");
             Ui.Activate(wizard.ToolbarItems, "Next");
             Assert.Same(wizard.Children.Last(), wizard.CurrentPage);
@@ -92,8 +89,8 @@ namespace DynamicTemplateMaker.Tests
             var wizard = Ui.WaitForPage<Wizard>();
             Assert.Equal(new[] { "Choose Sections", "Proposal content" }, wizard.Children.Select(Title));
             Select(wizard.CurrentPage, "Skills - Languages");
-            Select(wizard.CurrentPage, "Experience - Key accounts");
-            Assert.Equal(Content(wizard.CurrentPage, "Experience - Key accounts") + Nl2 + Content(wizard.CurrentPage, "Skills - Languages") + Nl2, Output(wizard).Text);
+            Select(wizard.CurrentPage, "Introduction - Key accounts");
+            Assert.Equal(Content(wizard.CurrentPage, "Introduction - Key accounts") + Nl2 + Content(wizard.CurrentPage, "Skills - Languages") + Nl2, Output(wizard).Text);
 
             Ui.Home();
             Ui.Click(Ui.Button(Ui.Nav.RootPage, "By Section Type"));
