@@ -143,6 +143,13 @@ namespace DynamicTemplateMaker.Tests
 
         public static Button Button(Element page, string text) => All<Button>(page).First(x => x.Text == text);
 
+        /// <summary>Taps the page's Options button and picks the choice in its action sheet.</summary>
+        public static void OptionsSheet(Element page, string choice)
+        {
+            Click(Button(page, "Options"));
+            Answer(choice);
+        }
+
         /// <summary>Taps a template on the home page, answers "Later" if asked to register first, and gives the wizard.</summary>
         public static Wizard OpenTemplate(string name)
         {

@@ -23,11 +23,6 @@ namespace DynamicTemplateMaker.Tests
         // The drafts the list shows (it is hidden behind "No drafts available" when there are none).
         static string[] Names(ListView list) => list.IsVisible ? list.ItemsSource.Cast<Draft>().Select(d => d.Name).ToArray() : new string[0];
 
-        static void Options(AddDraft page, string choice)
-        {
-            Ui.Click(Ui.All<Button>(page).First(b => b.Text == "Options"));
-            Ui.Answer(choice);
-        }
 
         [Fact]
         public void DraftOpensEditsCopiesEmailsExportsAndDeletes()
@@ -44,29 +39,29 @@ namespace DynamicTemplateMaker.Tests
                 Assert.Equal(draft.Content, content.Text);
 
                 var lines = Ui.Mark();
-                Options(page, "Copy/Email");
+                Ui.OptionsSheet(page, "Copy/Email");
                 Assert.Contains("Clipboard: Dear t2,\\nthe drafted text.", lines());
                 Assert.Contains(lines(), l => l.StartsWith("Intent: android.intent.action.SEND type=text/html"));
 
                 // An empty title is refused: nothing is saved.
                 title.Text = "";
-                Options(page, "Edit/Readonly");
+                Ui.OptionsSheet(page, "Edit/Readonly");
                 Assert.Equal("Draft Title is required", Ui.Answer("Ok").Message);
                 Assert.Equal("Drafts t2 letter", repo.GetItem(draft.Id).Name);
 
-                Options(page, "Edit/Readonly");
+                Ui.OptionsSheet(page, "Edit/Readonly");
                 title.Text = "Drafts t2 edited";
                 content.Text = "Edited t2 text";
-                Options(page, "Edit/Readonly");
+                Ui.OptionsSheet(page, "Edit/Readonly");
                 Assert.False(content.IsVisible);
                 Assert.Equal("Edited t2 text", Ui.Find<Label>(page, "lblContent").Text);
                 Assert.Equal("Edited t2 text", repo.GetItem(draft.Id).Content);
                 Assert.Contains("Drafts t2 edited", Names(list));
 
-                var word = Ui.Export("Proposal.docx", () => Options(page, "Export as Word"));
+                var word = Ui.Export("Proposal.docx", () => Ui.OptionsSheet(page, "Export as Word"));
                 using (var doc = WordprocessingDocument.Open(word, false))
                     Assert.Contains("Edited t2 text", doc.MainDocumentPart.Document.Body.InnerText);
-                var pdf = Ui.Export("Proposal.pdf", () => Options(page, "Export as Pdf"));
+                var pdf = Ui.Export("Proposal.pdf", () => Ui.OptionsSheet(page, "Export as Pdf"));
                 Assert.Contains("Edited t2 text", ProposalOutputTests.PdfText(pdf, out _));
 
                 lines = Ui.Mark();

@@ -21,11 +21,6 @@ namespace DynamicTemplateMaker.Tests
     {
         static Label Icon(Wizard wizard, string icon) => Ui.All<FontAwesomeLabel>(wizard.CurrentPage).First(x => x.Text == icon);
 
-        static void Options(Wizard wizard, string choice)
-        {
-            Ui.Click(Ui.All<Button>(wizard.CurrentPage).First(b => b.Text == "Options"));
-            Ui.Answer(choice);
-        }
 
         [Fact]
         public void SaveDraftStoresTheTypedTitleOnlyOnSave()
@@ -48,7 +43,7 @@ namespace DynamicTemplateMaker.Tests
             Ui.WaitForPage<Wizard>();
             Assert.Equal(before, repo.GetItems().Count());
 
-            Options(wizard, "Save Draft");
+            Ui.OptionsSheet(wizard, "Save Draft");
             popup = Ui.WaitForPage<DraftTitlePopup>();
             Ui.Find<Entry>(popup, "txtDraftName").Text = "Output draft t2";
             Ui.Click(Ui.Find<Button>(popup, "SaveButton"));
@@ -66,7 +61,7 @@ namespace DynamicTemplateMaker.Tests
             var lines = Enumerable.Range(1, 90).Select(i => $"Line {i} of the exported proposal").ToList();
             Ui.All<Editor>(wizard.CurrentPage).First().Text = string.Join("\n", lines);
 
-            var word = Ui.Export("Proposal.docx", () => Options(wizard, "Export as Word"));
+            var word = Ui.Export("Proposal.docx", () => Ui.OptionsSheet(wizard, "Export as Word"));
             using (var doc = WordprocessingDocument.Open(word, false))
             {
                 var body = doc.MainDocumentPart.Document.Body.InnerText;
@@ -81,7 +76,7 @@ namespace DynamicTemplateMaker.Tests
             Assert.Equal(new[] { DateTime.Now.ToString("d") }.Concat(lines), text.TrimEnd().Split('\n'));
 
             // The other way to each: the Word icon and the sheet's Pdf entry write them again.
-            Ui.Export("Proposal.pdf", () => Options(wizard, "Export as Pdf"));
+            Ui.Export("Proposal.pdf", () => Ui.OptionsSheet(wizard, "Export as Pdf"));
             Assert.Contains(lines[0], PdfText(pdf, out pages));
             Ui.Export("Proposal.docx", () => Ui.Tap(Icon(wizard, Controls.Icon.FAFileWordO)));
             using (var doc = WordprocessingDocument.Open(word, false))

@@ -144,15 +144,13 @@ namespace DynamicTemplateMaker.Tests
             Assert.Contains("Clipboard: Edited proposal for Globex", lines());
 
             Editor(wizard).Text = "Edited again for Globex";
-            Ui.Click(Ui.Button(wizard, "Options"));
-            Ui.Answer("Edit/Readonly");
+            Ui.OptionsSheet(wizard, "Edit/Readonly");
             Assert.False(Editor(wizard).IsVisible);
             Assert.Equal("Edited again for Globex", Output(wizard).Text);
             Assert.Equal(Controls.Icon.FAPencil, edit.Text);
 
             lines = Ui.Mark();
-            Ui.Click(Ui.Button(wizard, "Options"));
-            Ui.Answer("Copy/Email");
+            Ui.OptionsSheet(wizard, "Copy/Email");
             Assert.Contains("Clipboard: Edited again for Globex", lines());
             Assert.Contains(lines(), x => x.StartsWith("Intent: android.intent.action.SEND type=text/html"));
 
