@@ -40,18 +40,14 @@ namespace DynamicTemplateMaker.Droid
             return conn;
         }
         /// <summary>
-        /// Deletes the user's database and copies the bundled one again, which discards all saved
-        /// changes.
+        /// Writes the bundled database over the user's, which discards all saved changes. The file
+        /// is kept, so the open connection reads the bundled content and can still write.
         /// </summary>
         public void RestoreDefaults()
         {
             var sqliteFilename = "DTMSQLite.db3";
             var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
-            if (System.IO.File.Exists(path))
-            {
-                System.IO.File.Delete(path);
-            }
             var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
             using (System.IO.FileStream dest = System.IO.File.Create(path))
                 s.CopyTo(dest);

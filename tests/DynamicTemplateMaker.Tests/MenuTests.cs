@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
+using DynamicTemplateMaker.Logic;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Logic.Database.Repositories;
 using DynamicTemplateMaker.Views;
@@ -15,8 +15,17 @@ namespace DynamicTemplateMaker.Tests
     [Collection("App")]
     public class MenuTests
     {
-        [DllImport("libc", SetLastError = true)]
-        static extern int link(string existing, string newName);
+        static void AddTemplate(string name)
+        {
+            Ui.Add(Ui.WaitForPage<StartPage>());
+            var add = Ui.WaitForPage<AddTemplate>();
+            Ui.Find<Entry>(add, "txtTitle").Text = name;
+            Ui.Toggle(add, x => true);
+            Ui.Click(Ui.Button(add, "Save"));
+            Ui.WaitForPage<StartPage>();
+        }
+
+        static string[] HomeTemplates() => Ui.Items<Template>(Ui.Find<ListView>(App.StartPageRef, "listViewTemplates")).Select(x => x.Name).ToArray();
 
         [Fact]
         public void RestoreDefaultsPutsTheBundledDatabaseBackAfterYesOnly()
@@ -24,26 +33,44 @@ namespace DynamicTemplateMaker.Tests
             Ui.Home();
             var file = Path.Combine(Ui.Device, "Documents", "DTMSQLite.db3");
             var bundled = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Assets", "DTMSQLite.db3"));
+            var bundledTemplates = new[] { "Sales Manager Cover Letter", "Software Developer Cover Letter" };
+            App.Home.IsPresented = true;
+            Ui.Click(Ui.Find<Button>(App.LeftNavigationRef, "btnRegister"));
+            var register = Ui.WaitForPage<EnterEmail>();
+            Ui.Find<Entry>(register, "txtCode").Text = Ui.SendCode(register, "restore@example.com");
+            Ui.Click(Ui.Find<Button>(register, "btnVerify"));
+            Ui.WaitFor(() => !(Ui.Current is EnterEmail), 10, "the registration");
+            var phone = UserProfileManager.Fields.Single(x => x.FieldName == "Phone");
+            phone.Value = "555-0101";
+            UserProfileManager.UpdateField(phone);
+            AddTemplate("Quarry Lease Offer");
             var before = File.ReadAllBytes(file);
             Assert.NotEqual(bundled, before);
-            // SQLite refuses writes once its open file is replaced, until the app restarts; a restart is
-            // not possible in-process, so the open file is kept (a second link) and put back at the end.
-            Assert.Equal(0, link(file, file + ".open"));
-            try
-            {
-                Ui.Menu("Restore Defaults");
-                var warning = Ui.Answer("No");
-                Assert.Equal("Warning", warning.Title);
-                Assert.Equal(before, File.ReadAllBytes(file));
 
-                Ui.Menu("Restore Defaults");
-                Ui.Answer("Yes");
-                Ui.WaitFor(() => File.ReadAllBytes(file).SequenceEqual(bundled), 10, "the bundled database in place");
-            }
-            finally
-            {
-                File.Move(file + ".open", file, true);
-            }
+            Ui.Menu("Restore Defaults");
+            var warning = Ui.Answer("No");
+            Assert.Equal("Warning", warning.Title);
+            Assert.Equal(before, File.ReadAllBytes(file));
+            Assert.Contains("Quarry Lease Offer", HomeTemplates());
+
+            Ui.Menu("Restore Defaults");
+            Ui.Answer("Yes");
+            Ui.WaitFor(() => HomeTemplates().SequenceEqual(bundledTemplates), 10, "the bundled templates on the home list");
+            Assert.Equal(bundled, File.ReadAllBytes(file));
+            Assert.Equal("Guest user", Ui.Find<Label>(App.LeftNavigationRef, "lblUserName").Text);
+            Assert.True(Ui.Find<Button>(App.LeftNavigationRef, "btnRegister").IsVisible);
+            Ui.Menu("Templates");
+            Assert.Equal(bundledTemplates, Ui.Items<Template>(Ui.Find<ListView>(Ui.WaitForPage<ManageTemplates>(), "listViewTemplates")).Select(x => x.Name));
+            Ui.Home();
+            Ui.Click(Ui.Button(App.StartPageRef, "Profile"));
+            var entries = Ui.All<Entry>(Ui.WaitForPage<UserProfileWizard>()).ToList();
+            Assert.Equal(6, entries.Count);
+            Assert.All(entries, x => Assert.True(string.IsNullOrEmpty(x.Text)));
+
+            Ui.Home();
+            AddTemplate("Gravel Pricing");
+            Assert.Equal(bundledTemplates.Append("Gravel Pricing"), HomeTemplates());
+            Assert.Equal(bundledTemplates.Append("Gravel Pricing"), BaseRepository.connection.Table<Template>().ToList().Select(x => x.Name));
         }
 
         [Fact]

@@ -155,6 +155,9 @@ namespace DynamicTemplateMaker.Views
             bool proceed = await DisplayAlert("Warning", "This will erase all user created data. Do you want to continue?", "Yes", "No");
             if (!proceed) return;
             DependencyService.Get<ISQLite>().RestoreDefaults();
+            App.StartPageRef.RefreshList();
+            RefreshControls();
+            UserProfileManager.RefreshFields();
             AppAnalytics.LogActivity(AppAnalytics.AppEvent.RestoreDefaults);
         }
 
