@@ -213,6 +213,17 @@ namespace DynamicTemplateMaker.Tests
             return System.Text.RegularExpressions.Regex.Match(Mail(email), @"code is - (\d+)").Groups[1].Value;
         }
 
+        /// <summary>Registers the e-mail from the side menu's Register button with the code from its mail.</summary>
+        public static void Register(string email)
+        {
+            App.Home.IsPresented = true;
+            Click(Find<Button>(App.LeftNavigationRef, "btnRegister"));
+            var page = WaitForPage<EnterEmail>();
+            Find<Entry>(page, "txtCode").Text = SendCode(page, email);
+            Click(Find<Button>(page, "btnVerify"));
+            WaitFor(() => !(Current is EnterEmail), 10, "the registration");
+        }
+
         /// <summary>Opens the side menu and taps the row with the text.</summary>
         public static void Menu(string text)
         {
@@ -244,6 +255,17 @@ namespace DynamicTemplateMaker.Tests
 
         /// <summary>Taps the page's floating add button.</summary>
         public static void Add(Page page) => Tap(Find<AbsoluteLayout>(page, "pageLayout").Children.OfType<DynamicTemplateMaker.Views.FloatingActionButtonView>().First());
+
+        /// <summary>Adds a template from the home page's add button, with the first section type chosen.</summary>
+        public static void AddTemplate(string name)
+        {
+            Add(WaitForPage<StartPage>());
+            var add = WaitForPage<AddTemplate>();
+            Find<Entry>(add, "txtTitle").Text = name;
+            Toggle(add, x => true);
+            Click(Button(add, "Save"));
+            WaitForPage<StartPage>();
+        }
 
         public static void Back() => Nav.PopAsync(false).Wait();
 

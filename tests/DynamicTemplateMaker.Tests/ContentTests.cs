@@ -53,13 +53,9 @@ namespace DynamicTemplateMaker.Tests
             Ui.Home();
             try
             {
-                App.Home.IsPresented = true;
-                Ui.Click(Ui.Find<Button>(App.LeftNavigationRef, "btnRegister"));
-                var page = Ui.WaitForPage<EnterEmail>();
-                Ui.Find<Entry>(page, "txtCode").Text = Ui.SendCode(page, "backup@example.com");
-                Ui.Click(Ui.Find<Button>(page, "btnVerify"));
-                Ui.WaitFor(() => !(Ui.Current is EnterEmail), 10, "the registration");
+                Ui.Register("backup@example.com");
                 var key = new AppDataRepository().GetItems().Single().ProviderKey;
+                Ui.AddTemplate("Ferry Charter Bid");
 
                 Content.Backup().Wait();
                 var kept = JsonConvert.DeserializeObject<SyncData>(new HttpClient()
@@ -71,7 +67,23 @@ namespace DynamicTemplateMaker.Tests
                 Assert.Equal(db.Table<TemplateCategoryMapping>().Count(), kept.TemplateCategoryMappings.Count());
                 Assert.Equal(db.Table<CategorySectionMapping>().Count(), kept.CategorySectionMappings.Count());
 
+                db.Table<Template>().ToList().Single(x => x.Name == "Ferry Charter Bid").Delete();
+                Ui.AddTemplate("Scratch After Backup");
+                var section = db.Table<TemplateSection>().ToList().First();
+                var text = section.Content;
+                section.Content = "Edited after the backup";
+                section.Save();
+
                 Content.RestoreFromServer().Wait();
+                Ui.Menu("Templates");
+                Assert.Equal(kept.Templates.Select(x => x.Name), Ui.Items<Template>(Ui.Find<ListView>(Ui.WaitForPage<ManageTemplates>(), "listViewTemplates")).Select(x => x.Name));
+                Assert.Contains("Ferry Charter Bid", kept.Templates.Select(x => x.Name));
+                Assert.Equal(text, db.Get<TemplateSection>(section.Id).Content);
+                Assert.Equal(kept.TemplateCategoryMappings.OrderBy(x => x.Id).Select(x => (x.Id, x.TemplateId, x.CategoryId, x.Sequence)),
+                    db.Table<TemplateCategoryMapping>().ToList().Select(x => (x.Id, x.TemplateId, x.CategoryId, x.Sequence)));
+                Assert.Equal(kept.CategorySectionMappings.Count(), db.Table<CategorySectionMapping>().Count());
+                Assert.True(AppAuth.IsLoggedIn);
+                Assert.Equal("backup@example.com", AppAuth.Get().Email);
             }
             finally
             {

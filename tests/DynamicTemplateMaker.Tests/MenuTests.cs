@@ -15,16 +15,6 @@ namespace DynamicTemplateMaker.Tests
     [Collection("App")]
     public class MenuTests
     {
-        static void AddTemplate(string name)
-        {
-            Ui.Add(Ui.WaitForPage<StartPage>());
-            var add = Ui.WaitForPage<AddTemplate>();
-            Ui.Find<Entry>(add, "txtTitle").Text = name;
-            Ui.Toggle(add, x => true);
-            Ui.Click(Ui.Button(add, "Save"));
-            Ui.WaitForPage<StartPage>();
-        }
-
         static string[] HomeTemplates() => Ui.Items<Template>(Ui.Find<ListView>(App.StartPageRef, "listViewTemplates")).Select(x => x.Name).ToArray();
 
         [Fact]
@@ -34,16 +24,11 @@ namespace DynamicTemplateMaker.Tests
             var file = Path.Combine(Ui.Device, "Documents", "DTMSQLite.db3");
             var bundled = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Assets", "DTMSQLite.db3"));
             var bundledTemplates = new[] { "Sales Manager Cover Letter", "Software Developer Cover Letter" };
-            App.Home.IsPresented = true;
-            Ui.Click(Ui.Find<Button>(App.LeftNavigationRef, "btnRegister"));
-            var register = Ui.WaitForPage<EnterEmail>();
-            Ui.Find<Entry>(register, "txtCode").Text = Ui.SendCode(register, "restore@example.com");
-            Ui.Click(Ui.Find<Button>(register, "btnVerify"));
-            Ui.WaitFor(() => !(Ui.Current is EnterEmail), 10, "the registration");
+            Ui.Register("restore@example.com");
             var phone = UserProfileManager.Fields.Single(x => x.FieldName == "Phone");
             phone.Value = "555-0101";
             UserProfileManager.UpdateField(phone);
-            AddTemplate("Quarry Lease Offer");
+            Ui.AddTemplate("Quarry Lease Offer");
             var before = File.ReadAllBytes(file);
             Assert.NotEqual(bundled, before);
 
@@ -68,7 +53,7 @@ namespace DynamicTemplateMaker.Tests
             Assert.All(entries, x => Assert.True(string.IsNullOrEmpty(x.Text)));
 
             Ui.Home();
-            AddTemplate("Gravel Pricing");
+            Ui.AddTemplate("Gravel Pricing");
             Assert.Equal(bundledTemplates.Append("Gravel Pricing"), HomeTemplates());
             Assert.Equal(bundledTemplates.Append("Gravel Pricing"), BaseRepository.connection.Table<Template>().ToList().Select(x => x.Name));
         }

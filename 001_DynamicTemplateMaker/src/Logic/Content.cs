@@ -254,9 +254,32 @@ namespace DynamicTemplateMaker.Logic
             var dataSyncService = Xamarin.Forms.DependencyService.Get<IDataSyncService>();
             if (dataSyncService != null)
             {
-                // The returned data goes only into a local variable; nothing here writes it to the
-                // database.
                 sync = await dataSyncService.Restore(sync.AppData.ProviderKey);
+            }
+            // Without a sync service or a stored backup the tables stay as they are.
+            if (dataSyncService == null || sync == null) return;
+
+            // The tables are emptied and refilled in one transaction, each row with its own Id, so
+            // the mappings still point at their rows and a failure keeps the old data.
+            var catrepo = new CategoryRepository();
+            var db = BaseRepository.connection;
+            try
+            {
+                catrepo.BeginTransaction();
+                DropAndCreateTables();
+                db.InsertAll(sync.Sections, false);
+                db.InsertAll(sync.Categories, false);
+                db.InsertAll(sync.Templates, false);
+                db.InsertAll(sync.CategorySectionMappings, false);
+                db.InsertAll(sync.TemplateCategoryMappings, false);
+                db.Insert(sync.AppData);
+                db.Insert(sync.AppStatistics);
+                catrepo.CommitTransaction();
+            }
+            catch (Exception)
+            {
+                catrepo.RollbackTransaction();
+                throw;
             }
         }
 
