@@ -15,7 +15,7 @@ namespace DynamicTemplateMaker.Droid
 
         public async Task Backup(SyncData data)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.MaxResponseContentBufferSize = 256000;
             client.Timeout = TimeSpan.FromMinutes(5);
             Uri uri = new Uri(string.Format(baseUrl + "DataSync/BackupUserData"));
@@ -24,6 +24,7 @@ namespace DynamicTemplateMaker.Droid
             try
             {
                 response = await client.PostAsync(uri, content);
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception)
             {
@@ -35,7 +36,7 @@ namespace DynamicTemplateMaker.Droid
         public async Task<SyncData> Restore(string providerKey)
         {
             SyncData data = null;
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.MaxResponseContentBufferSize = 256000;
             client.Timeout = TimeSpan.FromMinutes(5);
             var strUri = baseUrl + "DataSync/RestoreUserData?providerKey="+ providerKey;
@@ -45,6 +46,7 @@ namespace DynamicTemplateMaker.Droid
             try
             {
                 response = await client.GetAsync(strUri);
+                response.EnsureSuccessStatusCode();
                 var responseData = await response.Content.ReadAsStreamAsync();
                 data = JsonConvert.DeserializeObject<SyncData>(await response.Content.ReadAsStringAsync());
             }

@@ -65,7 +65,9 @@ namespace DynamicTemplateMaker.Droid
                 }
                 catch (Exception e)
                 {
-
+                    // A file that could not be written is not opened; the user is told instead.
+                    MakeToast("The file could not be saved: " + e.Message);
+                    return;
                 }
 
                 if (file.Exists())

@@ -48,7 +48,7 @@ namespace DynamicTemplateMaker.Droid
             };
 
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.MaxResponseContentBufferSize = 256000;
             Uri uri = new Uri(string.Format(ConfigReader.Keys["user-api-base"]+ "/MobileUsers/CreateMobileUser"));
             var content = new StringContent(JsonConvert.SerializeObject(userInfo), System.Text.Encoding.UTF8, "application/json");
@@ -56,8 +56,6 @@ namespace DynamicTemplateMaker.Droid
             try
             {
                 response = await client.PostAsync(uri, content);
-
-                AndHUD.Shared.ShowSuccess(MainActivitySingleton.AppActivity, "Verification successful.", maskType: MaskType.Black, timeout: TimeSpan.FromSeconds(2));
             }
             catch (Exception ex)
             {
@@ -68,6 +66,7 @@ namespace DynamicTemplateMaker.Droid
             AndHUD.Shared.Dismiss();
             if (response.IsSuccessStatusCode)
             {
+                AndHUD.Shared.ShowSuccess(MainActivitySingleton.AppActivity, "Verification successful.", maskType: MaskType.Black, timeout: TimeSpan.FromSeconds(2));
                 return await response.Content.ReadAsStringAsync();
             }
             logRepo.Insert("Something unexpected happened in CreateMobileUser api call");

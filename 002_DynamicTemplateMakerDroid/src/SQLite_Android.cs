@@ -29,7 +29,7 @@ namespace DynamicTemplateMaker.Droid
             // Copies only when no copy exists, so user changes survive later connections.
             if (!System.IO.File.Exists(path))
             {
-                var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
+                using var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
                 // writes the asset stream out to the private directory
                 using (System.IO.FileStream dest = System.IO.File.Create(path))
                     s.CopyTo(dest);
@@ -48,7 +48,7 @@ namespace DynamicTemplateMaker.Droid
             var sqliteFilename = "DTMSQLite.db3";
             var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
-            var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
+            using var s = Android.App.Application.Context.Assets.Open(sqliteFilename);
             using (System.IO.FileStream dest = System.IO.File.Create(path))
                 s.CopyTo(dest);
 

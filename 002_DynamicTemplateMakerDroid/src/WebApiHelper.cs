@@ -14,11 +14,12 @@ namespace DynamicTemplateMaker.Droid
     public class WebApiHelper
     {
         /// <summary>
-        /// Callers cannot await this call, and the response status is not read.
+        /// Callers cannot await this call, and the response status is not read; a failed post is
+        /// dropped here, as nothing can observe it.
         /// </summary>
         public async static void PostUserDataToBackEnd(string posturl, object data)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
 
             // Caps the response body at 256000 bytes. A larger body makes PostAsync throw.
             client.MaxResponseContentBufferSize = 256000;
@@ -27,7 +28,13 @@ namespace DynamicTemplateMaker.Droid
 
             StringContent content = new StringContent(JsonConvert.SerializeObject(data), Encoding.UTF8, "application/json");
 
-            HttpResponseMessage response = await client.PostAsync(uri, content);
+            try
+            {
+                HttpResponseMessage response = await client.PostAsync(uri, content);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 

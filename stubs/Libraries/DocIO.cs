@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion DocIO (WordDocument and its mail merge), handing on to DocumentFormat.OpenXml:
-// the document is read as OOXML whatever format is named, and Execute replaces each MERGEFIELD
+// the document is read as OOXML (Doc, the binary Word 97-2003 format, is refused: an OOXML package
+// is not one, and binary files are not read here), and Execute replaces each MERGEFIELD
 // (simple w:fldSimple and complex fldChar begin/instrText/separate/end fields) by a run with its value.
 using System;
 using System.Collections.Generic;
@@ -28,6 +29,8 @@ namespace Syncfusion.DocIO.DLS
         {
             var copy = new MemoryStream(); // read fully now: the caller may dispose its stream
             stream.CopyTo(copy);
+            if (formatType == FormatType.Doc)
+                throw new NotSupportedException(copy.ToArray().Take(2).SequenceEqual(new byte[] { 0x50, 0x4B }) ? "The stream is an OOXML package, not a Word 97-2003 document." : "Word 97-2003 documents are not read by this stand-in.");
             Package = WordprocessingDocument.Open(copy, true);
         }
 

@@ -53,7 +53,11 @@ namespace DynamicTemplateMaker.Tests
             Ui.Home();
             try
             {
+                // The service refuses a backup without a user's key, and has no backup for a new
+                // user: both are errors, not successes.
+                Assert.ThrowsAny<HttpRequestException>(() => Content.Backup().GetAwaiter().GetResult());
                 Ui.Register("backup@example.com");
+                Assert.ThrowsAny<HttpRequestException>(() => Content.RestoreFromServer().GetAwaiter().GetResult());
                 var key = new AppDataRepository().GetItems().Single().ProviderKey;
                 Ui.AddTemplate("Ferry Charter Bid");
 

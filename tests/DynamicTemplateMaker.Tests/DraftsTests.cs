@@ -57,6 +57,14 @@ namespace DynamicTemplateMaker.Tests
                 Assert.Equal("Edited t2 text", Ui.Find<Label>(page, "lblContent").Text);
                 Assert.Equal("Edited t2 text", repo.GetItem(draft.Id).Content);
                 Assert.Contains("Drafts t2 edited", Names(list));
+                // An edit of the letter case alone is saved too.
+                Ui.OptionsSheet(page, "Edit/Readonly");
+                content.Text = "EDITED T2 TEXT";
+                Ui.OptionsSheet(page, "Edit/Readonly");
+                Assert.Equal("EDITED T2 TEXT", repo.GetItem(draft.Id).Content);
+                Ui.OptionsSheet(page, "Edit/Readonly");
+                content.Text = "Edited t2 text";
+                Ui.OptionsSheet(page, "Edit/Readonly");
 
                 var word = Ui.Export("Proposal.docx", () => Ui.OptionsSheet(page, "Export as Word"));
                 using (var doc = WordprocessingDocument.Open(word, false))

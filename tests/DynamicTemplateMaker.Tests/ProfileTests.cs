@@ -61,16 +61,38 @@ namespace DynamicTemplateMaker.Tests
             list = OpenFields(add);
             Ui.TapRow(list, x => ((UserProfileSection)x).FieldName == "T3 Field");
             Assert.Equal("first value", Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text);
-            Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text = "Second value";
+            Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text = "FIRST VALUE";
             Ui.Click(Ui.Button(list.Parent, "OK"));
             Ui.WaitForPage<AddSection>();
-            Assert.Equal("Second value", Value("T3 Field"));
+            Assert.Equal("FIRST VALUE", Value("T3 Field"));
 
             list = OpenFields(add);
-            Assert.Equal("Second value", Ui.Items<UserProfileSection>(list).Single(x => x.FieldName == "T3 Field").Value);
+            Assert.Equal("FIRST VALUE", Ui.Items<UserProfileSection>(list).Single(x => x.FieldName == "T3 Field").Value);
             Ui.ContextAction(list, x => ((UserProfileSection)x).FieldName == "T3 Field", "Delete");
             Assert.DoesNotContain("T3 Field", Ui.Items<UserProfileSection>(list).Select(x => x.FieldName));
             Assert.Null(Value("T3 Field"));
+
+            // With no fields at all, OK adds the typed field without Add New.
+            var original = UserProfileManager.Fields.Select(x => (x.FieldName, x.Value)).ToList();
+            try
+            {
+                foreach (var field in original)
+                    Ui.ContextAction(list, x => ((UserProfileSection)x).FieldName == field.FieldName, "Delete");
+                Ui.Nav.Navigation.PopModalAsync(false).Wait();
+                list = OpenFields(add);
+                Assert.False(list.IsVisible);
+                Ui.Find<Entry>(list.Parent, "txtNewFieldName").Text = "T3 Only Field";
+                Ui.Find<Entry>(list.Parent, "txtNewFieldValue").Text = "only value";
+                Ui.Click(Ui.Button(list.Parent, "OK"));
+                Ui.WaitForPage<AddSection>();
+                Assert.Equal(new[] { ("T3 Only Field", "only value") }, UserProfileManager.Fields.Select(x => (x.FieldName, x.Value)));
+                Assert.Contains("<<T3 Only Field>>", Ui.Find<AdvancedEditor>(add, "txtContent").Text);
+            }
+            finally
+            {
+                UserProfileManager.Fields.ForEach(x => x.Delete());
+                original.ForEach(x => UserProfileManager.UpdateField(new UserProfileSection { FieldName = x.FieldName, Value = x.Value }));
+            }
         }
 
         [Fact]

@@ -57,10 +57,10 @@ namespace DynamicTemplateMaker.Tests
             var edit = Ui.WaitForPage<AddSection>();
             Assert.Equal("Gamma body", Ui.Find<Editor>(edit, "txtContent").Text);
             Ui.Find<Entry>(edit, "txtTitle").Text = "T3 Gamma Edited";
-            Ui.Find<Editor>(edit, "txtContent").Text = "Gamma body edited";
+            Ui.Find<Editor>(edit, "txtContent").Text = "GAMMA BODY";
             Ui.Click(Ui.Button(edit, "Save"));
             Ui.WaitForPage<ManageSections>();
-            Assert.Equal("Gamma body edited", Ui.Items<TemplateSection>(list).Single(x => x.Name == "T3 Gamma Edited").Content);
+            Assert.Equal("GAMMA BODY", Ui.Items<TemplateSection>(list).Single(x => x.Name == "T3 Gamma Edited").Content);
 
             Ui.TapRow(list, x => ((TemplateSection)x).Name == "T3 Gamma Edited");
             Ui.Click(Ui.Button(Ui.WaitForPage<AddSection>(), "Delete"));

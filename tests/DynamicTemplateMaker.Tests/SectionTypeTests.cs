@@ -34,7 +34,7 @@ namespace DynamicTemplateMaker.Tests
             var add = Ui.WaitForPage<AddCategory>();
             Ui.Click(Ui.Button(add, "Save"));
             Assert.Equal("Section Type Title is required", Ui.Answer("Ok").Message);
-            Ui.Find<Entry>(add, "txtTitle").Text = "T3 Alpha";
+            Ui.Find<Entry>(add, "txtTitle").Text = "T3 Alph";
             Ui.Click(Ui.Button(add, "Save"));
             Assert.Equal("Please select one or more sections", Ui.Answer("Ok").Message);
 
@@ -50,6 +50,8 @@ namespace DynamicTemplateMaker.Tests
             Ui.Back();
             Ui.WaitForPage<AddCategory>();
             Ui.Toggle(add, x => ((TemplateSection)x).Name == "T3 Alpha Section");
+            // The toggle stored the section type; the title typed after it is stored too.
+            Ui.Find<Entry>(add, "txtTitle").Text = "T3 Alpha";
             Ui.Click(Ui.Button(add, "Save"));
             Ui.WaitForPage<ManageCategories>();
             AddType(page, "T3 Beta", "Introduction - Motivation");

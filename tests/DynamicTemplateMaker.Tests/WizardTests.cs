@@ -58,6 +58,15 @@ namespace DynamicTemplateMaker.Tests
             Ui.Activate(wizard.ToolbarItems, "Next");
             Assert.Same(wizard.Children.Last(), wizard.CurrentPage);
             Assert.Equal(new[] { "Previous" }, wizard.ToolbarItems.Select(x => x.Text));
+            Ui.Activate(wizard.ToolbarItems, "Previous");
+            Assert.Equal(new[] { "Previous", "Next" }, wizard.ToolbarItems.Select(x => x.Text));
+
+            // HOME closes this wizard: the next wizard's navigation no longer reaches it.
+            Ui.Activate(wizard.ToolbarItems, "Next");
+            Ui.Click(Ui.Button(wizard.CurrentPage, "HOME"));
+            Ui.WaitForPage<StartPage>();
+            Ui.OpenTemplate("Sales Manager Cover Letter");
+            Assert.Empty(wizard.ToolbarItems);
         }
 
         [Fact]

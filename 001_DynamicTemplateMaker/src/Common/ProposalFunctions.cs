@@ -22,7 +22,7 @@ namespace DynamicTemplateMaker.Common
 
         /// <summary>
         /// Fills the embedded Word template's merge fields and saves the result as Proposal.docx;
-        /// any exception is swallowed, so a failed export produces no file and no message.
+        /// a failed export produces no file and shows the error.
         /// </summary>
         public static void ExportAsWord(string content)
         {
@@ -44,7 +44,7 @@ namespace DynamicTemplateMaker.Common
                 WordDocument wordDocument = new WordDocument();
                 // The stream is disposed right after Open, so the document must be fully read
                 // before this line returns.
-                wordDocument.Open(inputStream, FormatType.Doc);
+                wordDocument.Open(inputStream, FormatType.Docx);
                 inputStream.Dispose();
 
                 //Set the MailMerge ClearFields property value to false.
@@ -59,22 +59,22 @@ namespace DynamicTemplateMaker.Common
 
                 //Creates a new stream to save the mail merged Word document.
                 MemoryStream s = new MemoryStream();
-                // The template is opened as Doc but saved as Docx; the stream is passed on without
-                // being rewound.
+                // The stream is passed on without being rewound.
                 wordDocument.Save(s, FormatType.Docx);
                 wordDocument.Close();
 
                 //Hands the Word document over to the device for saving
-                DependencyService.Get<IDeviceFunction>().SaveTextAsync("Proposal.docx", "application/msword", s);
+                DependencyService.Get<IDeviceFunction>().SaveTextAsync("Proposal.docx", "application/vnd.openxmlformats-officedocument.wordprocessingml.document", s);
             }
             catch (Exception e)
             {
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The proposal could not be exported: " + e.Message, "Ok"));
             }
         }
 
 		/// <summary>
 		/// Lays the proposal text out in 14pt Courier over as many pages as it needs, with the date
-		/// on the first page, and saves it as Proposal.pdf; exceptions are swallowed here too.
+		/// on the first page, and saves it as Proposal.pdf; a failure is shown here too.
 		/// </summary>
 		public static void ExportAsPdf(string content)
         {
@@ -137,6 +137,7 @@ namespace DynamicTemplateMaker.Common
             }
             catch (Exception e)
             {
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The proposal could not be exported: " + e.Message, "Ok"));
             }
         }
 	}

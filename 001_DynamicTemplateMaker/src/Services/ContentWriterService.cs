@@ -20,7 +20,7 @@ namespace DynamicTemplateMaker.Services
                 // The base address comes from the config key "nodejs-api-base"; this call lists
                 // the templates the user holds.
                 var uri = string.Concat(ConfigReader.Keys["nodejs-api-base"], "/templates");
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 // The service picks the user from the UserId header, not from the path.
                 httpClient.DefaultRequestHeaders.Add("UserId", userId);
                 var content = await httpClient.GetStringAsync(uri);
@@ -40,7 +40,7 @@ namespace DynamicTemplateMaker.Services
             try
             {
                 var uri = string.Concat(ConfigReader.Keys["nodejs-api-base"], "/templates/" + templateId + "/package");
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("UserId", userId);
                 var content = await httpClient.GetStringAsync(uri);
                 var TemplatePackage = JsonConvert.DeserializeObject<TemplatePackage>(content);
@@ -60,7 +60,7 @@ namespace DynamicTemplateMaker.Services
             try
             {
                 var uri = string.Concat(ConfigReader.Keys["nodejs-api-base"], "/templates/user/all/templates");
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("UserId", userId);
                 var content = await httpClient.GetStringAsync(uri);
                 var templates = JsonConvert.DeserializeObject<List<TemplatePackageNodeJs>>(content);
@@ -80,7 +80,7 @@ namespace DynamicTemplateMaker.Services
             try
             {
                 var uri = string.Concat(ConfigReader.Keys["nodejs-api-base"], "/templates");
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("UserId", userId);
                 var content = await httpClient.GetStringAsync(uri);
                 var templates = JsonConvert.DeserializeObject<List<TemplateDetail>>(content);

@@ -38,15 +38,16 @@ namespace DynamicTemplateMaker.Views
             {
                 return;
             }
-            // Add mode builds a new Draft from the text boxes on every save; edit mode saves the
-            // loaded instance.
-            if(mode == "add")
+            // Add mode builds a new Draft from the text boxes on the first save and binds it, so
+            // later saves update that draft; edit mode saves the loaded instance.
+            if(mode == "add" && draft == null)
             {
                 draft = new Draft
                 {
                     Name = txtTitle.Text,
                     Content = txtContent.Text
                 };
+                BindingContext = draft;
             }
             draft.Save();
             RefreshParent();

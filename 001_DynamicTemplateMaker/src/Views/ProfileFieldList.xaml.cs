@@ -67,10 +67,10 @@ namespace DynamicTemplateMaker.Views
         }
         private void btnOk_Clicked(object sender, EventArgs e)
         {
-            if (isNewMode)
+            if (isNewMode || selectedItem == null)
             {
-                // New mode builds a fresh field from the trimmed text instead of touching
-                // selectedItem.
+                // New mode, or a list with no field to select, builds a fresh field from the
+                // trimmed text instead of touching selectedItem.
                 UserProfileManager.UpdateField(new UserProfileSection { FieldName = txtNewFieldName.Text.Trim(), Value = txtNewFieldValue.Text.Trim() });
             }
             else

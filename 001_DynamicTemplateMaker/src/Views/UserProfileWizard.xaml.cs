@@ -41,14 +41,6 @@ namespace DynamicTemplateMaker.Views
             contentPages = new List<ContentPage>();
             fieldEntries = new Dictionary<string, Entry>();
 
-            btnSave = new Button
-            {
-                Text = "Save",
-                HorizontalOptions = LayoutOptions.Center
-            };
-
-            btnSave.Clicked += BtnSave_Clicked;
-
             // CreatePages fills contentPages, and the toolbar logic below reads its count.
             CreatePages();
             nextLink = new ToolbarItem("Next", null, GoToNextPage, ToolbarItemOrder.Primary);
@@ -86,7 +78,7 @@ namespace DynamicTemplateMaker.Views
             if (index == 0)
                 this.ToolbarItems.Remove(previousLink);
 
-            if (index == 1 && ToolbarItems.Count() < 2)
+            if (index == 1 && !ToolbarItems.Contains(previousLink))
             {
                 // Previous is inserted at position 0 when Next is present, so Previous always
                 // comes before Next.
@@ -107,6 +99,13 @@ namespace DynamicTemplateMaker.Views
 
         private void DetailNavigation_LayoutChanged(object sender, EventArgs e)
         {
+            // Once this wizard has left the navigation stack it is never shown again, so it stops
+            // listening.
+            if (!App.Home.HomeNavigation.Navigation.NavigationStack.Contains(this))
+            {
+                App.Home.HomeNavigation.Pushed -= DetailNavigation_LayoutChanged;
+                App.Home.HomeNavigation.Popped -= DetailNavigation_LayoutChanged;
+            }
             if (App.Home.HomeNavigation.CurrentPage is UserProfileWizard)
             {
                 // Next is added only when the toolbar is empty, so returning to the wizard does
@@ -156,7 +155,14 @@ namespace DynamicTemplateMaker.Views
             });
             CreateControls(sections, stackLayout);
             
-            // The same Save button instance is appended to every page this method builds.
+            // Each page this method builds gets its own Save button, as a view has only one parent.
+            btnSave = new Button
+            {
+                Text = "Save",
+                HorizontalOptions = LayoutOptions.Center
+            };
+
+            btnSave.Clicked += BtnSave_Clicked;
             stackLayout.Children.Add(this.btnSave);
             stackLayout.Margin = new Thickness(10);
 

@@ -97,7 +97,7 @@ namespace DynamicTemplateMaker.Views
             // is 1), it is inserted at position 0; if the toolbar is empty, it is simply added.
             if (index == 1)
             {
-                if (ToolbarItems.Count() < 2)
+                if (!ToolbarItems.Contains(previousLink))
                 {
                     if (ToolbarItems.Count() == 1)
                     {
@@ -131,6 +131,13 @@ namespace DynamicTemplateMaker.Views
         }
         private void DetailNavigation_LayoutChanged(object sender, EventArgs e)
         {
+            // Once this wizard has left the navigation stack it is never shown again, so it stops
+            // listening.
+            if (!App.Home.HomeNavigation.Navigation.NavigationStack.Contains(this))
+            {
+                App.Home.HomeNavigation.Pushed -= DetailNavigation_LayoutChanged;
+                App.Home.HomeNavigation.Popped -= DetailNavigation_LayoutChanged;
+            }
             if (App.Home.HomeNavigation.CurrentPage is Wizard)
             {
                 if (ToolbarItems.Count() == 0)
@@ -393,7 +400,7 @@ namespace DynamicTemplateMaker.Views
                     {
                         // userTapped is set before the export is awaited, so further taps on
                         // either export icon return early while an export is still running. It is
-                        // cleared only after the await finishes.
+                        // cleared when the await finishes or fails.
                         if (userTapped)
                         {
                             return;
@@ -405,6 +412,7 @@ namespace DynamicTemplateMaker.Views
                     }
                     catch (Exception)
                     {
+                        userTapped = false;
                     }
                 }),
                 NumberOfTapsRequired = 1
@@ -439,6 +447,7 @@ namespace DynamicTemplateMaker.Views
                     }
                     catch (Exception)
                     {
+                        userTapped = false;
                     }
                 }),
                 NumberOfTapsRequired = 1
@@ -647,10 +656,10 @@ namespace DynamicTemplateMaker.Views
                     SaveDraft(null, null);
                     break;
                 case "Export as Word":
-                    WordButton_Clicked(null, null);
+                    await WordButton_Clicked(null, null);
                     break;
                 case "Export as Pdf":
-                    PDFButton_Clicked(null, null);
+                    await PDFButton_Clicked(null, null);
                     break;
                 default:
                     break;

@@ -155,8 +155,8 @@ namespace DynamicTemplateMaker.ContentProviders.Views
 
                 // Refreshes the start page so the new template appears without a restart.
                 App.StartPageRef.RefreshList();
-                hud.ShowHUD("Download successful");
                 hud.DismissHUD();
+                hud.MakeToast("Download successful");
             });
         }
 

@@ -18,7 +18,7 @@ namespace FacebookLogin.Services
             {
                 var requestUrl = "https://graph.facebook.com/v2.5/me?fields=id,name,email&access_token=" +
                           accessToken;
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 var userJson = await httpClient.GetStringAsync(requestUrl);
                 return JsonConvert.DeserializeObject<FacebookProfile>(userJson);
             }

@@ -48,7 +48,16 @@ namespace FacebookLogin.Views
             if (accessToken != String.Empty)
             {
                 var vm = new FacebookViewModel();
-                await vm.SetFacebookUserProfileAsync(accessToken);
+                try
+                {
+                    await vm.SetFacebookUserProfileAsync(accessToken);
+                }
+                catch (Exception)
+                {
+                    // A failed profile request gets the same alert as a failed registration below.
+                    await DisplayAlert("Error", "Error occured. Please make sure you are connected to internet and try again.", "Ok", "Cancel").ConfigureAwait(false);
+                    return;
+                }
 
                 var appData = new AppData
                 {

@@ -28,7 +28,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._AuthToken, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._AuthToken, StringComparison.Ordinal))
                     return;
 
                 this._AuthToken = value;
@@ -46,7 +46,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._ProviderKey, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._ProviderKey, StringComparison.Ordinal))
                     return;
 
                 this._ProviderKey = value;
@@ -64,7 +64,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._Provider, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Provider, StringComparison.Ordinal))
                     return;
 
                 this._Provider = value;
@@ -82,7 +82,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._Name, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Name, StringComparison.Ordinal))
                     return;
 
                 this._Name = value;
@@ -100,7 +100,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._Code, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Code, StringComparison.Ordinal))
                     return;
 
                 this._Code = value;
@@ -117,7 +117,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value != null && value.Equals(this._Email, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Email, StringComparison.Ordinal))
                     return;
 
                 this._Email = value;

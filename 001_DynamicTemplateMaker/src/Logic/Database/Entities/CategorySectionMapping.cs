@@ -1,6 +1,7 @@
 namespace DynamicTemplateMaker.Logic.Database.Entities
 {
     using System.ComponentModel;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using DynamicTemplateMaker.Logic.Database.Repositories;
     using SQLite;
@@ -119,12 +120,12 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Exchanges Sequence with the record one step above, for example 2 and 1. The neighbour is
-        /// saved before this record.
+        /// Exchanges Sequence with the same category's record one step above, for example 2 and 1.
+        /// The neighbour is saved before this record.
         /// </summary>
         public void MoveUp()
         {
-            var upperRecord = repo.GetItemBySequence(this.Sequence - 1);
+            var upperRecord = repo.GetCategorySections(this.CategoryId).FirstOrDefault(x => x.Sequence == this.Sequence - 1);
             if (upperRecord == null)
                 return;
             upperRecord.Sequence = this.Sequence;
@@ -134,12 +135,12 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Exchanges Sequence with the record one step below, for example 2 and 3. It does nothing
-        /// at the end.
+        /// Exchanges Sequence with the same category's record one step below, for example 2 and 3.
+        /// It does nothing at the end.
         /// </summary>
         public void MoveDown()
         {
-            var lowerRecord = repo.GetItemBySequence(this.Sequence + 1);
+            var lowerRecord = repo.GetCategorySections(this.CategoryId).FirstOrDefault(x => x.Sequence == this.Sequence + 1);
             if (lowerRecord == null)
                 return;
             lowerRecord.Sequence = this.Sequence;

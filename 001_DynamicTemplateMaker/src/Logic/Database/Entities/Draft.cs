@@ -27,7 +27,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value.Equals(this._Name, StringComparison.OrdinalIgnoreCase))
+                if (value.Equals(this._Name, StringComparison.Ordinal))
                     return;
 
                 this._Name = value;
@@ -48,7 +48,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value.Equals(this._Content, StringComparison.OrdinalIgnoreCase))
+                if (value.Equals(this._Content, StringComparison.Ordinal))
                     return;
 
                 this._Content = value;

@@ -1,6 +1,7 @@
 namespace DynamicTemplateMaker.Logic.Database.Entities
 {
     using System.ComponentModel;
+    using System.Linq;
     using System.Runtime.CompilerServices;
     using DynamicTemplateMaker.Logic.Database.Repositories;
     using SQLite;
@@ -120,12 +121,12 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         }
 
         /// <summary>
-        /// Swaps positions with the record one step above. For example, at Sequence 3 the neighbour
-        /// at 2 becomes 3 and this becomes 2. Nothing happens at the top.
+        /// Swaps positions with the same template's record one step above. For example, at Sequence
+        /// 3 the neighbour at 2 becomes 3 and this becomes 2. Nothing happens at the top.
         /// </summary>
         public void MoveUp()
         {
-            var upperRecord = repo.GetItemBySequence(this.Sequence - 1);
+            var upperRecord = repo.GetTemplateCategories(this.TemplateId).FirstOrDefault(x => x.Sequence == this.Sequence - 1);
             if (upperRecord == null)
                 return;
             // The neighbour is saved first, so both rows briefly share the same Sequence until
@@ -142,7 +143,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
         /// </summary>
         public void MoveDown()
         {
-            var lowerRecord = repo.GetItemBySequence(this.Sequence + 1);
+            var lowerRecord = repo.GetTemplateCategories(this.TemplateId).FirstOrDefault(x => x.Sequence == this.Sequence + 1);
             if (lowerRecord == null)
                 return;
             lowerRecord.Sequence = this.Sequence;

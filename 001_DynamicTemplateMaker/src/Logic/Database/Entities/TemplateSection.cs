@@ -28,7 +28,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value.Equals(this._Name, StringComparison.OrdinalIgnoreCase))
+                if (value.Equals(this._Name, StringComparison.Ordinal))
                     return;
 
                 this._Name = value;
@@ -49,7 +49,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value.Equals(this._Content, StringComparison.OrdinalIgnoreCase))
+                if (value.Equals(this._Content, StringComparison.Ordinal))
                     return;
 
                 this._Content = value;

@@ -27,7 +27,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             set
             {
-                if (value.Equals(this._FieldName, StringComparison.OrdinalIgnoreCase))
+                if (value.Equals(this._FieldName, StringComparison.Ordinal))
                     return;
 
                 this._FieldName = value;
@@ -52,7 +52,7 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
                 if (value == null && this._Value == null)
                     return;
 
-                if (value != null && value.Equals(this._Value, StringComparison.OrdinalIgnoreCase))
+                if (value != null && value.Equals(this._Value, StringComparison.Ordinal))
                     return;
 
                 this._Value = value;
@@ -113,9 +113,9 @@ namespace DynamicTemplateMaker.Logic.Database.Entities
             }
             else
             {
-                // Id is not updated after this insert, so it stays 0 until the object is saved or
-                // refreshed again.
+                // The new row's Id is taken, so a later Save updates it instead of inserting again.
                 repo.Insert(this);
+                Id = repo.GetMaxId();
             }
         }
     }

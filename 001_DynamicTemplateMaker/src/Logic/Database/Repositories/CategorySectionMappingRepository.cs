@@ -38,8 +38,8 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         {
             lock (database)
             {
-                // The query is deferred and runs outside the lock when the caller enumerates it.
-                return database.Table<CategorySectionMapping>().Where(x => x.CategoryId == categoryId);
+                // The query runs here, inside the lock, not when the caller enumerates it.
+                return database.Table<CategorySectionMapping>().Where(x => x.CategoryId == categoryId).ToList();
             }
         }
 
@@ -69,18 +69,18 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
 
         public int DeleteCategorySections(int categoryId)
         {
-            // Each row is deleted under its own lock while the deferred query is being enumerated;
-            // the return value is always 1.
+            // Each row is deleted under its own lock; the return value is the number deleted.
+            int count = 0;
             foreach (CategorySectionMapping i in GetCategorySections(categoryId))
             {
                 lock (database)
                 {
-                    database.Delete<CategorySectionMapping>(i.Id);
+                    count += database.Delete<CategorySectionMapping>(i.Id);
                 }
             }
 
 
-            return 1;
+            return count;
         }
 
         public int Clear()
@@ -133,10 +133,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
 
         public void Insert(int categoryId, int sectionId, int sequence)
         {
-            // Reading the max Id outside the lock allows duplicate Ids under concurrent inserts.
-            int newId = GetMaxId() + 1;
             lock (database)
             {
+                // Reading the max Id inside the lock keeps concurrent inserts from sharing an Id.
+                int newId = GetMaxId() + 1;
                 database.Insert(new CategorySectionMapping()
                 {
                     Id = newId,

@@ -109,11 +109,11 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         {
             if (this.logEnabled)
             {
-                var maxId = this.GetMaxId();
-                var id = maxId + 1;
-
                 lock (database)
                 {
+                    var maxId = this.GetMaxId();
+                    var id = maxId + 1;
+
                     database.Insert(new LogItem()
                     {
                         Id = id,

@@ -41,9 +41,8 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         {
             lock (database)
             {
-                // This returns a deferred query, so it runs after the lock is released, when the
-                // caller enumerates it.
-                return database.Table<TemplateCategoryMapping>().Where(x => x.TemplateId == templateId);
+                // The query runs here, inside the lock, not when the caller enumerates it.
+                return database.Table<TemplateCategoryMapping>().Where(x => x.TemplateId == templateId).ToList();
             }
         }
 
@@ -74,16 +73,17 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         public int DeleteTemplateCategories(int templateId)
         {
             // Each delete takes the lock separately, so other threads can interleave between
-            // deletions; the result is always 1 whatever was removed.
+            // deletions; the result is the number of rows removed.
+            int count = 0;
             foreach (TemplateCategoryMapping i in GetTemplateCategories(templateId))
             {
                 lock (database)
                 {
-                    database.Delete<TemplateCategoryMapping>(i.Id);
+                    count += database.Delete<TemplateCategoryMapping>(i.Id);
                 }
             }
 
-            return 1;
+            return count;
         }
 
         public int Clear()
@@ -134,11 +134,11 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
 
         public void Insert(int categoryId, int templateId, int sequence)
         {
-            // The new Id is read before the insert lock is taken, so two concurrent inserts can
-            // compute the same Id.
-            int newId = GetMaxId() + 1;
             lock (database)
             {
+                // The new Id is read under the insert lock, so two concurrent inserts get
+                // different Ids.
+                int newId = GetMaxId() + 1;
                 database.Insert(new TemplateCategoryMapping()
                 {
                     Id = newId,

@@ -92,11 +92,11 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
 
         public void Insert(string name)
         {
-            // Computing the Id outside the lock lets two simultaneous inserts collide on the same
-            // Id.
-            int newId = GetMaxId() + 1;
             lock (database)
             {
+                // Computing the Id inside the lock keeps two simultaneous inserts from colliding on
+                // the same Id.
+                int newId = GetMaxId() + 1;
                 database.Insert(new Template()
                 {
                     Id = newId,

@@ -127,10 +127,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
 
         public void Insert(string name, string content)
         {
-            // The new section's Id also becomes its sequence, so new sections sort last.
-            int newId = GetMaxId() + 1;
             lock (database)
             {
+                // The new section's Id also becomes its sequence, so new sections sort last.
+                int newId = GetMaxId() + 1;
                 database.Insert(new TemplateSection()
                 {
                     Id = newId,

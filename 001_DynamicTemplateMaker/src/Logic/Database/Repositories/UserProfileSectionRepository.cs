@@ -113,10 +113,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         /// </summary>
         public void Insert(UserProfileSection section)
         {
-            var maxId = this.GetMaxId();
-            var id = maxId + 1;
             lock (database)
             {
+                var maxId = this.GetMaxId();
+                var id = maxId + 1;
                 database.Insert(new UserProfileSection() 
                 { 
                     Id = id, 
