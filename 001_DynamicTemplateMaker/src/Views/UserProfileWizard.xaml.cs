@@ -12,7 +12,6 @@ namespace DynamicTemplateMaker.Views
     public partial class UserProfileWizard : CarouselPage
     {
         List<ContentPage> contentPages;
-        Button btnSave;
         ToolbarItem nextLink;
         ToolbarItem previousLink;
 
@@ -156,14 +155,14 @@ namespace DynamicTemplateMaker.Views
             CreateControls(sections, stackLayout);
             
             // Each page this method builds gets its own Save button, as a view has only one parent.
-            btnSave = new Button
+            var btnSave = new Button
             {
                 Text = "Save",
                 HorizontalOptions = LayoutOptions.Center
             };
 
             btnSave.Clicked += BtnSave_Clicked;
-            stackLayout.Children.Add(this.btnSave);
+            stackLayout.Children.Add(btnSave);
             stackLayout.Margin = new Thickness(10);
 
             scrollview.Content = stackLayout;
