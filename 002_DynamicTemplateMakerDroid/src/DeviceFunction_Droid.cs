@@ -56,18 +56,22 @@ namespace DynamicTemplateMaker.Droid
                 if (file.Exists())
                     file.Delete();
 
+                FileOutputStream outs = null;
                 try
                 {
-                    FileOutputStream outs = new FileOutputStream(file);
+                    outs = new FileOutputStream(file);
                     outs.Write(s.ToArray());
                     outs.Flush();
-                    outs.Close();
                 }
                 catch (Exception e)
                 {
                     // A file that could not be written is not opened; the user is told instead.
                     MakeToast("The file could not be saved: " + e.Message);
                     return;
+                }
+                finally
+                {
+                    outs?.Close();
                 }
 
                 if (file.Exists())

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using DynamicTemplateMaker;
 using DynamicTemplateMaker.ContentProviders.Views;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Logic.Database.Repositories;
@@ -64,15 +65,38 @@ namespace DynamicTemplateMaker.Tests
             Ui.Click(Ui.Find<Button>(login, "btnOk"));
             Assert.Equal("Error occured", Ui.Answer("Ok").Message);
             Ui.Find<Entry>(login, "txtPassword").Text = "alice-pass-1";
-            Ui.Click(Ui.Find<Button>(login, "btnOk"));
+            var service = ConfigReader.Keys["nodejs-api-base"];
+            var lines = Ui.Mark();
+            ListView list;
+            Button download;
+            try
+            {
+                // While the service can't be reached, the user is told and the HUD goes away, for the list and for a download.
+                ConfigReader.Keys["nodejs-api-base"] = "http://localhost:9";
+                Ui.Click(Ui.Find<Button>(login, "btnOk"));
+                Ui.WaitFor(() => lines().Contains("Toast: The templates could not be loaded."), 10, "the failed list toast");
+                Assert.Equal("HUD: dismissed", lines().Last(x => x.StartsWith("HUD")));
+                Assert.False(Ui.Find<ListView>(Ui.WaitForPage<TemplateListGlobal>(), "listViewTemplates").IsVisible);
+                ConfigReader.Keys["nodejs-api-base"] = service;
+                Ui.Back();
+                Ui.Click(Ui.Find<Button>(login, "btnOk"));
 
-            var list = Ui.Find<ListView>(Ui.WaitForPage<TemplateListGlobal>(), "listViewTemplates");
-            Ui.WaitFor(() => list.IsVisible, 10, "the account's templates");
-            var rows = list.ItemsSource.Cast<TemplateDetail>().ToList();
-            Assert.Equal(new[] { "Website Redesign", "Mobile App Development" }, rows.Select(x => x.Name));
-
-            var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0];
-            Ui.Click(((Grid)cell.View).Children.OfType<Button>().Single());
+                list = Ui.Find<ListView>(Ui.WaitForPage<TemplateListGlobal>(), "listViewTemplates");
+                Ui.WaitFor(() => list.IsVisible, 10, "the account's templates");
+                var rows = list.ItemsSource.Cast<TemplateDetail>().ToList();
+                Assert.Equal(new[] { "Website Redesign", "Mobile App Development" }, rows.Select(x => x.Name));
+                var cell = (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[0];
+                download = ((Grid)cell.View).Children.OfType<Button>().Single();
+                ConfigReader.Keys["nodejs-api-base"] = "http://localhost:9";
+                Ui.Click(download);
+                Ui.WaitFor(() => lines().Contains("Toast: The template could not be downloaded."), 10, "the failed download toast");
+                Assert.Equal("HUD: dismissed", lines().Last(x => x.StartsWith("HUD")));
+            }
+            finally
+            {
+                ConfigReader.Keys["nodejs-api-base"] = service;
+            }
+            Ui.Click(download);
             var homeList = Ui.Find<ListView>(home, "listViewTemplates");
             Ui.WaitFor(() => homeList.ItemsSource.Cast<Template>().Any(x => x.Name == "Website Redesign"), 10, "home to list the import");
 

@@ -9,7 +9,7 @@ namespace DynamicTemplateMaker.Services
 {
     /// <summary>
     /// Static helpers that call the template web service and hand the parsed result to a callback
-    /// rather than returning it.
+    /// rather than returning it; on a failed request the callback gets null.
     /// </summary>
     public class ContentWriterService
     {
@@ -29,7 +29,7 @@ namespace DynamicTemplateMaker.Services
             }
             catch (Exception)
             {
-                throw;
+                callback(null);
             }
         }
         /// <summary>
@@ -48,13 +48,9 @@ namespace DynamicTemplateMaker.Services
             }
             catch (Exception)
             {
-                throw;
+                callback(null);
             }
         }
-        /// <summary>
-        /// Errors here are caught and kept locally, so on a failed request the callback is never
-        /// invoked.
-        /// </summary>
         public async static void GetTemplatesByUserId(string userId, Action<List<TemplatePackageNodeJs>> callback)
         {
             try
@@ -69,11 +65,11 @@ namespace DynamicTemplateMaker.Services
             catch (Exception e)
             {
                 string error = e.Message;
+                callback(null);
             }
         }
         /// <summary>
-        /// Same request and result type as GetTemplatesAsync, but failures stop here instead of
-        /// propagating.
+        /// Same request and result type as GetTemplatesAsync.
         /// </summary>
         public async static void GetTemplateNamesByUserId(string userId, Action<List<TemplateDetail>> callback)
         {
@@ -89,6 +85,7 @@ namespace DynamicTemplateMaker.Services
             catch (Exception e)
             {
                 string error = e.Message;
+                callback(null);
             }
         }
 

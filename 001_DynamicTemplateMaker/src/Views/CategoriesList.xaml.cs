@@ -26,8 +26,9 @@ namespace DynamicTemplateMaker.Views
                 Title = "Choose Section Type";
                 RefreshList();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The section types could not be loaded: " + e.Message, "Ok"));
             }
 		}
 

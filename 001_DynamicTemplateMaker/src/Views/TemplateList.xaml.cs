@@ -14,8 +14,7 @@ namespace DynamicTemplateMaker.Views
 
         public TemplateList()
         {
-            // Any failure during setup is swallowed, leaving an empty page and a possibly null
-            // repo for later refreshes.
+            // A failure during setup is shown in an alert.
             try
             {
                 InitializeComponent();
@@ -23,9 +22,9 @@ namespace DynamicTemplateMaker.Views
                 Title = "Choose Template";
                 RefreshList();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The templates could not be loaded: " + e.Message, "Ok"));
             }
         }
 

@@ -27,8 +27,8 @@ namespace DynamicTemplateMaker.Views
             }
             catch (Exception e)
             {
-                // The exception is discarded, so parent is assigned only if Initialize completes.
-                e.ToString();
+                // Parent is assigned only if Initialize completes; the error is shown in an alert.
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The user profile could not be opened: " + e.Message, "Ok"));
             }
         }
 

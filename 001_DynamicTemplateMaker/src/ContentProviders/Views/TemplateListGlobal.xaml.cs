@@ -18,7 +18,7 @@ namespace DynamicTemplateMaker.ContentProviders.Views
     public partial class TemplateListGlobal : ContentPage
     {
         /// <summary>
-        /// Any error while building the page is swallowed, leaving it without a view model.
+        /// An error while building the page is shown in an alert.
         /// </summary>
         public TemplateListGlobal(string userId)
         {
@@ -31,7 +31,7 @@ namespace DynamicTemplateMaker.ContentProviders.Views
             }
             catch (Exception ex)
             {
-                
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Error", "The templates could not be loaded: " + ex.Message, "Ok"));
             }
             
         }
@@ -112,11 +112,16 @@ namespace DynamicTemplateMaker.ContentProviders.Views
             UserId = userId;
             DownloadCommand = new Command<TemplateDetail>(DownloadTemplate);
             var hud = DependencyService.Get<IDeviceFunction>();
-            // The HUD is hidden only in the callback, so a failed request leaves it showing.
+            // The HUD is hidden in the callback, which gets null for a failed request.
             hud.ShowHUD("Loading...");
             ContentWriterService.GetTemplatesAsync(UserId, (result) =>
             {
-                // The ObservableCollection constructor throws if the service returned null.
+                if (result == null)
+                {
+                    hud.DismissHUD();
+                    hud.MakeToast("The templates could not be loaded.");
+                    return;
+                }
                 var items = new ObservableCollection<TemplateDetail>(result);
 
                 if (items.Count() > 0)
@@ -144,6 +149,12 @@ namespace DynamicTemplateMaker.ContentProviders.Views
             hud.ShowHUD("Downloading...");
             ContentWriterService.GetTemplateDataAsync(UserId, item.Id, (result) =>
             {
+                if (result == null)
+                {
+                    hud.DismissHUD();
+                    hud.MakeToast("The template could not be downloaded.");
+                    return;
+                }
                 //Save template
                 var template = new Template()
                 {
@@ -184,19 +195,19 @@ namespace DynamicTemplateMaker.ContentProviders.Views
                 var sectionIds = result.SectionTypeSectionMappings.Where(x => x.SectionTypeId == st.Id).Select(x=>x.SectionId).ToList();
                 var sectionsInThisSectionType = result.Sections.Where(x => sectionIds.Contains(x.Id));
 
-                SaveSection(result, sectionsInThisSectionType, cat.Id);
+                SaveSection(result, sectionsInThisSectionType, cat.Id, st.Id);
 
             }
         }
 
-        private static void SaveSection(TemplatePackage result, IEnumerable<Section> sections, int sectionTypeId)
+        private static void SaveSection(TemplatePackage result, IEnumerable<Section> sections, int sectionTypeId, int remoteSectionTypeId)
         {
             foreach (var s in sections)
             {
                 var sectionRef = new TemplateSection()
                 {
                     Name = s.Name,
-                    Sequence = result.SectionTypeSectionMappings.First(x => x.SectionId == s.Id)?.Sequence ?? 0,
+                    Sequence = result.SectionTypeSectionMappings.First(x => x.SectionId == s.Id && x.SectionTypeId == remoteSectionTypeId)?.Sequence ?? 0,
                     Content = s.Content
                 };
                 sectionRef.Save();
@@ -204,7 +215,7 @@ namespace DynamicTemplateMaker.ContentProviders.Views
                 {
                     CategoryId = sectionTypeId,
                     SectionId = sectionRef.Id,
-                    Sequence = result.SectionTypeSectionMappings.First(x => x.SectionId == s.Id)?.Sequence ?? 0
+                    Sequence = result.SectionTypeSectionMappings.First(x => x.SectionId == s.Id && x.SectionTypeId == remoteSectionTypeId)?.Sequence ?? 0
                 };
                 catSecMapping.Save();
             }
