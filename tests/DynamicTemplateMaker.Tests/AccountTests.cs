@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using DynamicTemplateMaker;
 using DynamicTemplateMaker.ContentProviders.Views;
 using DynamicTemplateMaker.Logic.Database.Entities;
 using DynamicTemplateMaker.Logic.Database.Repositories;
