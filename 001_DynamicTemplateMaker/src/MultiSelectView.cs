@@ -25,16 +25,16 @@ namespace DynamicTemplateMaker
             WrappedItems = (from item in items
                             select new WrappedSelection<T> { Item = item, IsSelected = false }).ToList();
 
-            var renderer = new ListView
+            var listView = new ListView
             {
                 ItemsSource = WrappedItems,
                 ItemTemplate = new DataTemplate(() => new WrappedItemSelectionTemplate(ListViewItemSwitchClicked, contextActions)),
                 VerticalOptions = LayoutOptions.FillAndExpand
             };           
 
-            renderer.ItemTapped += OnItemTapped;
+            listView.ItemTapped += OnItemTapped;
 
-            this.Content = renderer; 
+            this.Content = listView; 
         }
 
 
@@ -106,7 +106,7 @@ namespace DynamicTemplateMaker
                 var switchView = new Switch { }; switchView.SetBinding(Switch.IsToggledProperty, new Binding("IsSelected"));
                 switchView.Toggled += switchListener;
 
-                var absoluteLayout = new RelativeLayout
+                var relativeLayout = new RelativeLayout
                 {
                 };
 
@@ -125,7 +125,7 @@ namespace DynamicTemplateMaker
                     case "TemplateCategory": image.Source = "category.png"; break;
                 }
 
-                absoluteLayout.Children.Add(image,
+                relativeLayout.Children.Add(image,
                                          Constraint.Constant(5),
                                          Constraint.Constant(5),
                                          Constraint.Constant(25),
@@ -135,21 +135,21 @@ namespace DynamicTemplateMaker
 
                 // Label sits right of the 25-wide icon and leaves 95 units on the right for the
                 // 50-wide switch and margins.
-                absoluteLayout.Children.Add(label,
+                relativeLayout.Children.Add(label,
                     Constraint.Constant(30),
                     Constraint.Constant(8),
                     Constraint.RelativeToParent((p) => { return p.Width - 95; }),
                     Constraint.RelativeToParent((p) => { return p.Height - 10; })
                     );
 
-                absoluteLayout.Children.Add(switchView,
+                relativeLayout.Children.Add(switchView,
                     Constraint.RelativeToParent((p) => { return p.Width - 55; }),
                     Constraint.Constant(5),
                     Constraint.Constant(50),
                     Constraint.RelativeToParent((p) => { return p.Height - 10; })
                     );
 
-                View = absoluteLayout;
+                View = relativeLayout;
 
                 // The same MenuItem instances are added to every row's cell.
                 if (contextActions != null)

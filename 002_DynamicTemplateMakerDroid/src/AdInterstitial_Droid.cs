@@ -24,7 +24,7 @@ namespace DynamicTemplateMaker.Droid
         {
             interstitialAd = new InterstitialAd(global::Android.App.Application.Context);
             interstitialAd.AdUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";           
-            interstitialAd.AdListener = new CustomAddListener();
+            interstitialAd.AdListener = new CustomAdListener();
             LoadAd();
         }
  
@@ -44,7 +44,7 @@ namespace DynamicTemplateMaker.Droid
             LoadAd();
         }
 
-        private class CustomAddListener : AdListener
+        private class CustomAdListener : AdListener
         {
             public override void OnAdClosed()
             {

@@ -32,7 +32,7 @@ namespace DynamicTemplateMaker.Droid
             adView.LayoutParameters = layout;
             var ad = new AdRequest.Builder().AddTestDevice("TEST_DEVICE_ID_1").AddTestDevice("TEST_DEVICE_ID_2").Build();
             adView.LoadAd(ad);
-            adView.AdListener = new CustomAddListener();
+            adView.AdListener = new CustomAdListener();
             return adView;
         }
 
@@ -47,7 +47,7 @@ namespace DynamicTemplateMaker.Droid
           
         }
 
-        private class CustomAddListener : AdListener
+        private class CustomAdListener : AdListener
         {
             public override void OnAdClosed()
             {

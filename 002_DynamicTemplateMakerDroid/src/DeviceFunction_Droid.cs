@@ -23,7 +23,7 @@ namespace DynamicTemplateMaker.Droid
     class DeviceFunction_Droid : IDeviceFunction
     {
 
-        private const int RequestLocationId = 0;
+        private const int RequestWriteAccessId = 0;
        
             public void DismissHUD()
             {
@@ -48,11 +48,11 @@ namespace DynamicTemplateMaker.Droid
                 {
                     downloadsPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
                 }
-                File direct = new File(downloadsPath + "/PrintOutput");
+                File directory = new File(downloadsPath + "/PrintOutput");
 
-                direct.Mkdir();
+                directory.Mkdir();
 
-                File file = new File(direct, fileName);
+                File file = new File(directory, fileName);
                 if (file.Exists())
                     file.Delete();
 
@@ -107,7 +107,7 @@ namespace DynamicTemplateMaker.Droid
                 PrintData.FileName = fileName;
                 PrintData.ContentType = contentType;
                 PrintData.FileMemoryStream = s;
-                Android.Support.V4.App.ActivityCompat.RequestPermissions(MainActivitySingleton.AppActivity, PermissionWriteAccess, RequestLocationId);
+                Android.Support.V4.App.ActivityCompat.RequestPermissions(MainActivitySingleton.AppActivity, PermissionWriteAccess, RequestWriteAccessId);
             }
             else
             {

@@ -87,7 +87,7 @@ namespace DynamicTemplateMaker.Droid
 
         private string EmailCode(string to, string code)
         {
-            var recepents = new string[] { to };
+            var recipients = new string[] { to };
             var subject = "Verification code";
             var from = "info@mailer.example";
             var fromName = "Example Technologies";
@@ -97,7 +97,7 @@ namespace DynamicTemplateMaker.Droid
 
             try
             {
-                var response=ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recepents, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
+                var response=ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
 
                 AppDataRepository appDataRepos = new AppDataRepository();
                 appDataRepos.Clear();
@@ -123,7 +123,7 @@ namespace DynamicTemplateMaker.Droid
 
         private string SendEmailPurchaseAction(string email,string status)
         {
-            var recepents = new string[] { "owner@mailer.example", "owner.alt@mailer.example" };
+            var recipients = new string[] { "owner@mailer.example", "owner.alt@mailer.example" };
             var subject = "QuickProposal purchase took place";
             var from = "info@mailer.example";
             var fromName = "Example Technologies";
@@ -134,7 +134,7 @@ namespace DynamicTemplateMaker.Droid
             try
             {
 
-                var response = ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recepents, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
+                var response = ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
 
                 return "success";
             }

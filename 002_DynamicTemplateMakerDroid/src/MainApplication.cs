@@ -12,7 +12,7 @@ namespace DynamicTemplateMaker.Droid
     [Application]
     public class MainApplication : Application, Application.IActivityLifecycleCallbacks
     {
-        public MainApplication(IntPtr handle, JniHandleOwnership transer):base(handle,transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer):base(handle,transfer)
         {
         }
         public override void OnCreate()

@@ -76,9 +76,9 @@ namespace DynamicTemplateMaker.Droid
         }
 
         /// <summary>
-        /// Builds template -&gt; language -&gt; file name -&gt; file text from the asset tree under
-        /// content/{type}. For example, content/{type}/A/en/x.txt ends up in
-        /// result["A"]["en"]["x.txt"].
+        /// Builds template -&gt; section type -&gt; file name -&gt; file text from the asset tree under
+        /// content/{type}. For example, content/{type}/A/1_B/x.txt ends up in
+        /// result["A"]["1_B"]["x.txt"].
         /// </summary>
         public Dictionary<string, Dictionary<string, Dictionary<string, string>>> GetSystemProposals(string type)
         {
@@ -103,21 +103,21 @@ namespace DynamicTemplateMaker.Droid
             foreach (var template in templates)
             {
                 var proposal = new Dictionary<string, Dictionary<string, string>>();
-                var languages = assets.List(assetRoot + "/" + template);
-                foreach (var language in languages)
+                var sectionTypes = assets.List(assetRoot + "/" + template);
+                foreach (var sectionType in sectionTypes)
                 {
-                    var language_files = new Dictionary<string, string>();
-                    var files = assets.List(assetRoot + "/" + template + "/" + language);
-                    foreach (var file_name in files)
+                    var sections = new Dictionary<string, string>();
+                    var files = assets.List(assetRoot + "/" + template + "/" + sectionType);
+                    foreach (var fileName in files)
                     {
                         // Every entry three levels down is opened as a file. A subfolder at that
                         // depth makes Open throw.
-                        using (StreamReader sr = new StreamReader(assets.Open(assetRoot + "/" + template + "/" + language + "/" + file_name)))
+                        using (StreamReader sr = new StreamReader(assets.Open(assetRoot + "/" + template + "/" + sectionType + "/" + fileName)))
                         {
-                            language_files.Add(file_name, sr.ReadToEnd());
+                            sections.Add(fileName, sr.ReadToEnd());
                         }
                     }
-                    proposal.Add(language, language_files);
+                    proposal.Add(sectionType, sections);
                 }
                 // Add throws on a duplicate key. Names listed from one asset folder are distinct,
                 // so this does not happen here.

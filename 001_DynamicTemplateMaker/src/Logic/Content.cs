@@ -26,11 +26,11 @@ namespace DynamicTemplateMaker.Logic
 
             // Without a registered ISaveAndLoadFile, Templates stays empty and a restore creates
             // no rows.
-            var saveFilePath = Xamarin.Forms.DependencyService.Get<ISaveAndLoadFile>();
-            if (saveFilePath != null)
+            var fileService = Xamarin.Forms.DependencyService.Get<ISaveAndLoadFile>();
+            if (fileService != null)
             {
                 var theFileName = "proposal";
-                Templates = saveFilePath.GetSystemProposals(theFileName);
+                Templates = fileService.GetSystemProposals(theFileName);
             }
         }
 
@@ -91,9 +91,9 @@ namespace DynamicTemplateMaker.Logic
 
         private static int CreateTemplate(string name)
         {
-            var tempCat = new Template { Name = name };
-            tempCat.Save();
-            return tempCat.Id;
+            var template = new Template { Name = name };
+            template.Save();
+            return template.Id;
         }
 
         /// <summary>

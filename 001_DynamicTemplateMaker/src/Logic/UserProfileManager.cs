@@ -26,11 +26,11 @@ namespace DynamicTemplateMaker.Logic
                 // them.
                 if (Fields == null || Fields.Count() == 0)
                 {
-                    var saveFilePath = DependencyService.Get<ISaveAndLoadFile>();
-                    if (saveFilePath != null)
+                    var fileService = DependencyService.Get<ISaveAndLoadFile>();
+                    if (fileService != null)
                     {
                         var theFileName = "UserProfile.xml";
-                        Fields = saveFilePath.LoadUserProfileFields(theFileName);
+                        Fields = fileService.LoadUserProfileFields(theFileName);
                         SaveFields();
                     }
                 }

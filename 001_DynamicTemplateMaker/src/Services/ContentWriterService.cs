@@ -43,8 +43,8 @@ namespace DynamicTemplateMaker.Services
                 using var httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("UserId", userId);
                 var content = await httpClient.GetStringAsync(uri);
-                var TemplatePackage = JsonConvert.DeserializeObject<TemplatePackage>(content);
-                callback(TemplatePackage);
+                var templatePackage = JsonConvert.DeserializeObject<TemplatePackage>(content);
+                callback(templatePackage);
             }
             catch (Exception)
             {

@@ -162,9 +162,9 @@ namespace DynamicTemplateMaker.Views
             }
             else
             {
-                TemplateCategoryMappingRepository profileFieldCategoryRepo = new TemplateCategoryMappingRepository();
+                TemplateCategoryMappingRepository repo = new TemplateCategoryMappingRepository();
                 // Requires at least one stored mapping, not just a checked box in the view.
-                if (profileFieldCategoryRepo.GetTemplateCategories(template.Id).Count() == 0)
+                if (repo.GetTemplateCategories(template.Id).Count() == 0)
                 {
                     anyCategoryAdded = false;
                 }

@@ -95,10 +95,10 @@ namespace DynamicTemplateMaker.Views
         {
 
             var mi = ((MenuItem)sender);
-            var mime = (UserProfileSection)mi.CommandParameter;
+            var field = (UserProfileSection)mi.CommandParameter;
             // The row's own entity is deleted, then the cached field list is reloaded before the
             // view is rebuilt.
-            mime.Delete();
+            field.Delete();
             UserProfileManager.RefreshFields();
             RefreshList();
         }

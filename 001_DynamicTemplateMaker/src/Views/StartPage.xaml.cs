@@ -102,13 +102,13 @@ namespace DynamicTemplateMaker.Views
 
         public void RefreshList()
         {
-            var Jsontemplates = repo.GetItems();
+            var templates = repo.GetItems();
 
             // With no stored templates, a label replaces the list, so exactly one of the two is
             // visible.
-            if (Jsontemplates.Count() > 0)
+            if (templates.Count() > 0)
             {
-                listViewTemplates.ItemsSource = Jsontemplates;
+                listViewTemplates.ItemsSource = templates;
                 listViewTemplates.IsVisible = true;
                 lblNoTemplates.IsVisible = false;
             }

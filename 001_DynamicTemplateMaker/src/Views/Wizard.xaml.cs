@@ -220,8 +220,8 @@ namespace DynamicTemplateMaker.Views
                 var view = ((StackLayout)page.Content).Children.FirstOrDefault(x => x is MultiSelectView<TemplateSection>);
                 if (view != null)
                 {
-                    var view1 = (MultiSelectView<TemplateSection>)view;
-                    var list = view1.GetSelection();
+                    var selectView = (MultiSelectView<TemplateSection>)view;
+                    var list = selectView.GetSelection();
                     foreach (var item in list)
                     {
                         output = output + item.Content + Environment.NewLine + Environment.NewLine;
@@ -270,8 +270,8 @@ namespace DynamicTemplateMaker.Views
             {
                 case WizardMode.Sections:
                     TemplateSectionRepository sectionRepo = new TemplateSectionRepository();
-                    var content1 = sectionRepo.GetItems();
-                    CreatePage(content1, "Choose Sections");
+                    var sections = sectionRepo.GetItems();
+                    CreatePage(sections, "Choose Sections");
                     break;
                 case WizardMode.Categories:
                     if (id != 0)
@@ -295,10 +295,10 @@ namespace DynamicTemplateMaker.Views
                         // category.
                         var tempCatMappingItems = tempCatMapping.GetTemplateCategories(id).OrderBy(x => x.Sequence);
                         var listCats = new List<TemplateCategory>();
-                        CategoryRepository tempRepo = new CategoryRepository();
+                        CategoryRepository catRepo = new CategoryRepository();
                         foreach (var item in tempCatMappingItems)
                         {
-                            listCats.Add(tempRepo.GetItem(item.CategoryId));
+                            listCats.Add(catRepo.GetItem(item.CategoryId));
                         }
                         CreatePagesByCategory(listCats);
                     }
@@ -325,7 +325,7 @@ namespace DynamicTemplateMaker.Views
             List<string> clsList = new List<string>();
             clsList.Add("Primary");
             #region Output Page
-            var content3 = new Label
+            var lblHeading = new Label
             {
                 Text = "Proposal content",
                 FontAttributes = FontAttributes.Bold,
@@ -480,14 +480,14 @@ namespace DynamicTemplateMaker.Views
             {
                 Children =
                 {
-                   content3,
+                   lblHeading,
                    sep,
                    lblOutput,
                    txtOutput
                 }
             };
 
-            var output2 = new StackLayout
+            var iconBar = new StackLayout
             {
                 Children =
                 {
@@ -495,7 +495,7 @@ namespace DynamicTemplateMaker.Views
                 },
                 Orientation = StackOrientation.Horizontal
             };
-            var output3 = new StackLayout
+            var buttonBar = new StackLayout
             {
                 Children =
                 {
@@ -510,8 +510,8 @@ namespace DynamicTemplateMaker.Views
                 new StackLayout
                 {
                     Children = { scrollView ,
-                        output2,
-                        output3
+                        iconBar,
+                        buttonBar
                     }
                 }
             });
@@ -555,10 +555,10 @@ namespace DynamicTemplateMaker.Views
         /// <param name="title">The title.</param>
         private void CreatePage(IEnumerable<TemplateSection> sections, string title)
         {
-            MultiSelectView<TemplateSection> content2 = new MultiSelectView<TemplateSection>(sections.ToList());
-            content2.VerticalOptions = LayoutOptions.FillAndExpand;
+            MultiSelectView<TemplateSection> selectView = new MultiSelectView<TemplateSection>(sections.ToList());
+            selectView.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            content2.SectionSelected += RefreshOutput;
+            selectView.SectionSelected += RefreshOutput;
             contentPages.Add(new ContentPage
             {
                 Content = new StackLayout
@@ -567,7 +567,7 @@ namespace DynamicTemplateMaker.Views
             {
                 new Label { Text = title, FontAttributes = FontAttributes.Bold, Margin=new Thickness(10,10,0,0) },
                 new BoxView { HeightRequest = 1, Margin=new Thickness(0,0,20,0),Color = Color.LightGray },
-                content2,
+                selectView,
                 new AdView {HeightRequest = 50, WidthRequest = 320, VerticalOptions = LayoutOptions.EndAndExpand}
             }
                 }
@@ -597,9 +597,9 @@ namespace DynamicTemplateMaker.Views
             {
                 List<TemplateSection> listSections = new List<TemplateSection>();
                 var listCatSecMapping = catSecRepo.GetCategorySections(item.Id);
-                foreach (var item2 in listCatSecMapping)
+                foreach (var mapping in listCatSecMapping)
                 {
-                    listSections.Add(secrepo.GetItem(item2.SectionId));
+                    listSections.Add(secrepo.GetItem(mapping.SectionId));
                 }
                 CreatePage(listSections, item.Name);
             }
@@ -676,19 +676,19 @@ namespace DynamicTemplateMaker.Views
             var maxId = repo.GetMaxId();
             if (maxId == 0)
             {
-                var stat1 = new AppStatistics()
+                var stat = new AppStatistics()
                 {
                     LastUsageDate = DateTime.Now.ToString(),
                     ProposalCount = 1
                 };
-                stat1.Save();
+                stat.Save();
             }
             else
             {
 
-                var stat1 = repo.GetItem(maxId);
-                stat1.ProposalCount = stat1.ProposalCount + 1;
-                stat1.Save();
+                var stat = repo.GetItem(maxId);
+                stat.ProposalCount = stat.ProposalCount + 1;
+                stat.Save();
             }
         }
 

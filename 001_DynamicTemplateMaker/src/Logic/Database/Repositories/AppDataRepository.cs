@@ -90,10 +90,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
         {
             lock (database)
             {
-                var maxId = (from i in database.Table<AppData>() select i).LastOrDefault();
-                if (maxId != null)
+                var item = (from i in database.Table<AppData>() select i).LastOrDefault();
+                if (item != null)
                 {
-                    return maxId.Id;
+                    return item.Id;
                 }
                 else
                 {

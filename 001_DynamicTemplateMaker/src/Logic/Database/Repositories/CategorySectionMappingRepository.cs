@@ -111,10 +111,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
             {
                 // The maximum Id is taken from the last row, which assumes rows come back in
                 // ascending Id order.
-                CategorySectionMapping category = database.Table<CategorySectionMapping>().LastOrDefault();
-                if (category != null)
+                CategorySectionMapping mapping = database.Table<CategorySectionMapping>().LastOrDefault();
+                if (mapping != null)
                 {
-                    maxId = category.Id;
+                    maxId = mapping.Id;
                 }
             }
 

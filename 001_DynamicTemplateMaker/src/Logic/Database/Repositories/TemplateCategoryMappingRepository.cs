@@ -114,10 +114,10 @@ namespace DynamicTemplateMaker.Logic.Database.Repositories
             {
                 // The last row in table order is taken as the highest Id, which holds only while
                 // Ids are assigned ascending by Insert.
-                TemplateCategoryMapping category = database.Table<TemplateCategoryMapping>().LastOrDefault();
-                if (category != null)
+                TemplateCategoryMapping mapping = database.Table<TemplateCategoryMapping>().LastOrDefault();
+                if (mapping != null)
                 {
-                    maxId = category.Id;
+                    maxId = mapping.Id;
                 }
             }
 
