@@ -41,13 +41,11 @@ namespace DynamicTemplateMaker.Droid
             client.Timeout = TimeSpan.FromMinutes(5);
             var strUri = baseUrl + "DataSync/RestoreUserData?providerKey="+ providerKey;
             Uri uri = new Uri(string.Format(strUri));
-            var content = new StringContent(JsonConvert.SerializeObject(providerKey), System.Text.Encoding.UTF8, "application/json");
             HttpResponseMessage response = null;
             try
             {
                 response = await client.GetAsync(strUri);
                 response.EnsureSuccessStatusCode();
-                var responseData = await response.Content.ReadAsStreamAsync();
                 data = JsonConvert.DeserializeObject<SyncData>(await response.Content.ReadAsStringAsync());
             }
             catch (Exception)

@@ -97,7 +97,7 @@ namespace DynamicTemplateMaker.Droid
 
             try
             {
-                var response=ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
+                ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
 
                 AppDataRepository appDataRepos = new AppDataRepository();
                 appDataRepos.Clear();
@@ -134,7 +134,7 @@ namespace DynamicTemplateMaker.Droid
             try
             {
 
-                var response = ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
+                ElasticEmailClient.Api.Email.Send(subject, from, fromName, null, null, null, null, null, null, recipients, null, null, null, null, null, null, null, htmlBody, textBody, null, null, null, ElasticEmailClient.ApiTypes.EncodingType.None, null, null, null, null, null, null, null, false);
 
                 return "success";
             }

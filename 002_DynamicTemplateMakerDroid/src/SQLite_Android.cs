@@ -35,9 +35,7 @@ namespace DynamicTemplateMaker.Droid
                     s.CopyTo(dest);
             }
             // opens connection
-            var conn = new SQLiteConnection(path, storeDateTimeAsTicks: false);
-            
-            return conn;
+            return new SQLiteConnection(path, storeDateTimeAsTicks: false);
         }
         /// <summary>
         /// Writes the bundled database over the user's, which discards all saved changes. The file

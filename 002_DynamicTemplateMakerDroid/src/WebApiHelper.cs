@@ -30,7 +30,7 @@ namespace DynamicTemplateMaker.Droid
 
             try
             {
-                HttpResponseMessage response = await client.PostAsync(uri, content);
+                await client.PostAsync(uri, content);
             }
             catch (Exception)
             {

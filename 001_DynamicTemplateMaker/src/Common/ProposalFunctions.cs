@@ -113,10 +113,6 @@ namespace DynamicTemplateMaker.Common
                 //Set the text color
                 textElement.Brush = new PdfSolidBrush(new PdfColor(0, 0, 0));
 
-                // Measured with the 15pt date font rather than the 14pt body font, and the result
-                // is never read.
-                SizeF size = font.MeasureString(content);
-
                 //Drawing the text element
                 textElement.Draw(page, new RectangleF(new PointF(0, 100), new SizeF(graphics.ClientSize.Width, graphics.ClientSize.Height - 100)), new PdfLayoutFormat{Layout = PdfLayoutType.Paginate});
 

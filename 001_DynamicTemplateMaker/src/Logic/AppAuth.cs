@@ -27,12 +27,7 @@ namespace DynamicTemplateMaker.Logic
         {
             var repo = new AppDataRepository();
             var maxId = repo.GetMaxId();
-            var model = repo.GetItem(maxId);
-            if (model == null)
-            {
-                return null;
-            }
-            return model;
+            return repo.GetItem(maxId);
         }
     }
 }

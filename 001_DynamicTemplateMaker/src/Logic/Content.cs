@@ -210,24 +210,19 @@ namespace DynamicTemplateMaker.Logic
             }
 
             var sectionRepo = new TemplateSectionRepository();
-            var sectionData = sectionRepo.GetItems();
-            sync.Sections = sectionData;
+            sync.Sections = sectionRepo.GetItems();
 
             var catRepo = new CategoryRepository();
-            var catData = catRepo.GetItems();
-            sync.Categories = catData;
+            sync.Categories = catRepo.GetItems();
 
             var templateRepo = new TemplateRepository();
-            var templateData = templateRepo.GetItems();
-            sync.Templates = templateData;
+            sync.Templates = templateRepo.GetItems();
 
             var catSecRepo = new CategorySectionMappingRepository();
-            var my = catSecRepo.GetItems();
-            sync.CategorySectionMappings = my;
+            sync.CategorySectionMappings = catSecRepo.GetItems();
 
             var templatecatRepo = new TemplateCategoryMappingRepository();
-            var tem = templatecatRepo.GetItems();
-            sync.TemplateCategoryMappings = tem;
+            sync.TemplateCategoryMappings = templatecatRepo.GetItems();
 
 
             var dataSyncService = Xamarin.Forms.DependencyService.Get<IDataSyncService>();

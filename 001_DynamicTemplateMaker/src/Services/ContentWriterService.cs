@@ -62,9 +62,8 @@ namespace DynamicTemplateMaker.Services
                 var templates = JsonConvert.DeserializeObject<List<TemplatePackageNodeJs>>(content);
                 callback(templates);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string error = e.Message;
                 callback(null);
             }
         }
@@ -82,9 +81,8 @@ namespace DynamicTemplateMaker.Services
                 var templates = JsonConvert.DeserializeObject<List<TemplateDetail>>(content);
                 callback(templates);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string error = e.Message;
                 callback(null);
             }
         }

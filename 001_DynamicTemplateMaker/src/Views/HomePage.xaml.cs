@@ -20,10 +20,8 @@ namespace DynamicTemplateMaker.Views
                 InitializeComponent();
                 HomeNavigation = DetailNavigation;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // The message is captured only for inspection; the exception is always rethrown.
-                var x = ex.Message;
                 throw;
             }
         }

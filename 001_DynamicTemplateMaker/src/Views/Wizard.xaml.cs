@@ -627,7 +627,7 @@ namespace DynamicTemplateMaker.Views
             // callback, so the title chosen in the popup is the one saved.
             var draft = new Draft
             {
-                Content = Convert.ToString(txtOutput.Text)
+                Content = txtOutput.Text
             };
             App.Home.HomeNavigation.Navigation.PushAsync(new DraftTitlePopup(this, () =>
             {

@@ -25,8 +25,7 @@ namespace DynamicTemplateMaker.Droid.PlatformFunctions.InterfaceClasses
             }
             catch (Exception ex)
             {
-                var error = ex.Message;
-                return "error: " + error;
+                return "error: " + ex.Message;
 
             }
         }
